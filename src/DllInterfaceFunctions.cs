@@ -78,7 +78,7 @@ namespace Event_File_Reader_9_2
 
             if (fileType != FileType.NewFileFormat)
             {
-                return (int)ErrorStatus.FileNotSupported;
+                return (int)ErrorStatus.InvalidFileCollection;
             }
 
             int numberOfCharactersFromRight = 4;
@@ -156,7 +156,7 @@ namespace Event_File_Reader_9_2
 
             if (!Path.GetExtension(filename).Equals(".DF1"))
             {
-                return (int)ErrorStatus.FileNotSupported;
+                return (int)ErrorStatus.InvalidFileCollection;
             }
 
             EventRecordSet eventRecordSet = EventRecordSet.GetInstance;
@@ -192,10 +192,10 @@ namespace Event_File_Reader_9_2
             }
             else
             {
-                return (int)ErrorStatus.FileNotSupported;
+                return (int)ErrorStatus.InvalidFileCollection;
             }
 
-            if (error.ErrorStatus != ErrorStatus.NoError)
+            if (error.ErrorStatus != ErrorStatus.Ok)
             {
                 return (int)error.ErrorStatus;
             }
@@ -239,7 +239,7 @@ namespace Event_File_Reader_9_2
 
             error = eventRecordSet.ExtractEvents(filesToRead, error, Token);
 
-            if (error.ErrorStatus != ErrorStatus.NoError)
+            if (error.ErrorStatus != ErrorStatus.Ok)
             {
                 return (int)error.ErrorStatus;
             }
@@ -281,12 +281,12 @@ namespace Event_File_Reader_9_2
             }
             else
             {
-                return (int)ErrorStatus.FileNotSupported;
+                return (int)ErrorStatus.InvalidFileCollection;
             }
 
             error.ErrorStatus = (ErrorStatus)fc.SetUpFileCollection(fileNames, ProgramRunType.Dll);
 
-            if (error.ErrorStatus != ErrorStatus.NoError)
+            if (error.ErrorStatus != ErrorStatus.Ok)
             {
                 return (int)error.ErrorStatus;
             }
@@ -296,7 +296,7 @@ namespace Event_File_Reader_9_2
                 eventRecordSet.ExtractEvents(fc.EventLogFiles.ToList(), error, Token);
             }
 
-            if (error.ErrorStatus != ErrorStatus.NoError)
+            if (error.ErrorStatus != ErrorStatus.Ok)
             {
                 return (int)error.ErrorStatus;
             }
@@ -351,6 +351,7 @@ namespace Event_File_Reader_9_2
         private static void WriteFileIndex(object sender, FileLoadedEventArgs e)
         {
             Console.WriteLine("File " + e.number + " loaded");
+            WriteFileLoaded?.Invoke(sender, e);
         }
 
         /// <summary>
@@ -367,20 +368,20 @@ namespace Event_File_Reader_9_2
             // timestamp, ms from midnight, time source, details.
             if (record.Length != numberOfFields)
             {
-                errorCode = (int)ErrorStatus.IncorrectFieldNumber;
+                errorCode = (int)ErrorStatus.IncorrectBufferSize;
                 return errorCode;
             }
 
             if (index < 0)
             {
-                errorCode = (int)ErrorStatus.OutOfArrayRange;
+                errorCode = (int)ErrorStatus.InvalidRecordRequest;
                 return errorCode;
             }
 
             EventRecordSet eventRecordSet = EventRecordSet.GetInstance;
             if (index >= (eventRecordSet.EventRecords.Count - 1))
             {
-                errorCode = (int)ErrorStatus.OutOfArrayRange;
+                errorCode = (int)ErrorStatus.InvalidRecordRequest;
                 return errorCode;
             }
 
@@ -392,7 +393,7 @@ namespace Event_File_Reader_9_2
             // Just in case something's gone wrong through unloading or loading...
             catch (NullReferenceException)
             {
-                errorCode = (int)ErrorStatus.NullPointerException;
+                errorCode = (int)ErrorStatus.ReferenceToUnloadedFile;
                 return errorCode;
             }
 
@@ -417,7 +418,7 @@ namespace Event_File_Reader_9_2
             record[4] = eventRecord.TimeSource;
             record[5] = eventRecord.Details;
 
-            errorCode = (int)ErrorStatus.NoError;
+            errorCode = (int)ErrorStatus.Ok;
             return errorCode;
         }
 
@@ -704,10 +705,10 @@ namespace Event_File_Reader_9_2
             // Just in case something's gone wrong through unloading or loading...
             catch (NullReferenceException)
             {
-                return (int)ErrorStatus.NullPointerException;
+                return (int)ErrorStatus.ReferenceToUnloadedFile;
             }
 
-            return (int)ErrorStatus.NoError;
+            return (int)ErrorStatus.Ok;
         }
 
         public static int ModifyDecimalDelimiter(int decimalDelimiter)
@@ -729,9 +730,9 @@ namespace Event_File_Reader_9_2
                         break;
                     }
                 default:
-                    return (int)ErrorStatus.WrongDecimalPlaceDelimiter;
+                    return (int)ErrorStatus.InvalidDelimiter;
             }
-            return (int)ErrorStatus.NoError;
+            return (int)ErrorStatus.Ok;
         }
 
         public static string GetErrorAsString(int error)
@@ -749,11 +750,11 @@ namespace Event_File_Reader_9_2
             {
                 // For example, a header plus 3 events gives 3, and an empty list gives -1.
                 numRecords = eventRecordSet.EventRecords.Count - 1;
-                errorCode = (int)ErrorStatus.NoError;
+                errorCode = (int)ErrorStatus.Ok;
             }
             catch (NullReferenceException)
             {
-                errorCode = (int)ErrorStatus.NullPointerException;
+                errorCode = (int)ErrorStatus.ReferenceToUnloadedFile;
             }
 
             return errorCode;

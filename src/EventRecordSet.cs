@@ -337,7 +337,7 @@ namespace Event_File_Reader_9_2
                 }
             }
             // Copy the last chunk of event event Event Records.
-            if (lastDataBoundary < eventEventRecords.Count - 1)
+            if (lastDataBoundary < eventEventRecords.Count)
             {
                 allEventEventRecords.AddRange(DeepCopyEventRecords.CopyEventRecords(eventEventRecords.GetRange(
                     lastDataBoundary, eventEventRecords.Count - lastDataBoundary)));
@@ -534,9 +534,9 @@ namespace Event_File_Reader_9_2
         private ErrorCodeClass ParseNewFileFormat(List<string> fileList, ErrorCodeClass errorCodeClass, CancellationToken token, IProgress<int> progress = null, ProgressForm progressForm = null)
         {
 
-            // A file counts as an event log when its path contains "Event" in any case. Every
+            // A file counts as an event log when its name contains "Event" in any case. Every
             // other file is treated as a data file.
-            List<string> eventLogFiles = fileList.FindAll(x => x.IndexOf("Event", StringComparison.InvariantCultureIgnoreCase) >= 0);
+            List<string> eventLogFiles = fileList.FindAll(x => Path.GetFileName(x).IndexOf("Event", StringComparison.InvariantCultureIgnoreCase) >= 0);
             List<EventRecord> eventRecords = new List<EventRecord>(100000);
             FileParser = new NewFileParser();
             EventFileStartIndices = new List<int>();
@@ -547,7 +547,7 @@ namespace Event_File_Reader_9_2
             // This 8-byte sequence is the block id searched for in the file bytes. BitConverter
             // uses the machine's byte order, which is little-endian on the platforms .NET
             // Framework runs on.
-            byte[] id = BitConverter.GetBytes(0x1234ABCD76543210);
+            byte[] id = BitConverter.GetBytes(NewFileConstants.ConstId);
             byte[] eventsByte;
 
 
@@ -867,7 +867,7 @@ namespace Event_File_Reader_9_2
         /// <summary>
         /// Finds every block header by its id bytes, parses the first 108-byte header, and joins
         /// the event payloads of all blocks into the parser's event buffer. It returns
-        /// NoBlocksInFile, after a warning, when no id is found.
+        /// NoBlockHeadersFound, after a warning, when no id is found.
         /// </summary>
         private int ExtractEventBytesBlockFormat(byte[] filebytes, byte[] constIdBytes, string filename)
         {
@@ -878,7 +878,7 @@ namespace Event_File_Reader_9_2
             {
                 MessageBox.Show(String.Format("Warning: No valid blocks in file: {0}", filename), "No block headers in file", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-                return (int)ErrorStatus.NoBlocksInFile;
+                return (int)ErrorStatus.NoBlockHeadersFound;
             }
 
             // Extract block header
@@ -890,7 +890,7 @@ namespace Event_File_Reader_9_2
             List<byte> eventsByte = ((NewFileParser)FileParser).ExtractEventsFromAllFileBytes(filebytes, blockheaderByteIndex);
             ((NewFileParser)FileParser).SetEventData(eventsByte.ToArray());
 
-            return (int)ErrorStatus.NoError;
+            return (int)ErrorStatus.Ok;
 
         }
 
@@ -908,7 +908,7 @@ namespace Event_File_Reader_9_2
             ErrorCodeClass errorCodeClass = new ErrorCodeClass();
 
 
-            byte[] id = BitConverter.GetBytes(0x1234ABCD76543210);
+            byte[] id = BitConverter.GetBytes(NewFileConstants.ConstId);
 
             List<EventRecord> eventRecords = new List<EventRecord>(100000);
             EventRecord eventRecord = new EventRecord();
@@ -950,7 +950,7 @@ namespace Event_File_Reader_9_2
         /// </summary>
         private ErrorCodeClass ParseNewFileFormatSet(List<string> fileList, ErrorCodeClass errorCodeClass, CancellationToken token, IProgress<int> progress = null)
         {
-            List<string> eventLogFiles = fileList.FindAll(x => x.IndexOf("Event", StringComparison.InvariantCultureIgnoreCase) >= 0);
+            List<string> eventLogFiles = fileList.FindAll(x => Path.GetFileName(x).IndexOf("Event", StringComparison.InvariantCultureIgnoreCase) >= 0);
             List<EventRecord> eventRecords = new List<EventRecord>(100000);
             FileParser = new NewFileParser();
             EventFileStartIndices = new List<int>();
@@ -958,7 +958,7 @@ namespace Event_File_Reader_9_2
             DataFileStartIndices = new List<int>();
             DataFileEndIndices = new List<int>();
 
-            byte[] id = BitConverter.GetBytes(0x1234ABCD76543210);
+            byte[] id = BitConverter.GetBytes(NewFileConstants.ConstId);
             byte[] eventsBytes;
 
 
@@ -1002,6 +1002,8 @@ namespace Event_File_Reader_9_2
                 {
                     this.DataFileEndIndices.Add(eventRecords.Count);
                 }
+
+                FileLoaded?.Invoke(this, new FileLoadedEventArgs(i + 1));
 
                 if (token.IsCancellationRequested)
                 {
@@ -1252,6 +1254,11 @@ namespace Event_File_Reader_9_2
             // and 150 with a limit of 100, the list becomes [0, 40, 90, 150] and the first piece
             // is characters 0 to 90, including that semicolon.
             semicolons.Insert(0, 0);
+            // Text after the last semicolon ends the last piece.
+            if (!temp.EndsWith(separator))
+            {
+                semicolons.Add(temp.Length - 1);
+            }
             int j = 0, k = 0;
             do
             {

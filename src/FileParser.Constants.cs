@@ -316,8 +316,8 @@ namespace Event_File_Reader_9_2
                                                      // The label is built into the value here, and
                                                      // GetParamName also returns a label ending in " = ",
                                                      // so this parameter prints its prefix twice.
-                                                     case (char)AltimeterIndex.mSecFreq: return "Altimeter frequency = " + value.ToString();
-                                                    case (char)AltimeterIndex.Logging:   if (value == 1)
+                                                     case (char)AltimeterZone.Frequency: return "Altimeter frequency = " + value.ToString();
+                                                    case (char)AltimeterZone.IsLogging:   if (value == 1)
                                                                                             return "Enabled";
                                                                                         else
                                                                                             return "Disabled";
@@ -326,7 +326,7 @@ namespace Event_File_Reader_9_2
 
                 case (char)ParamZones.Gps: switch (index)
                                            {
-                                               case (char)GpsIndex.Logging: if (value == 1)
+                                               case (char)GpsZone.IsLogging: if (value == 1)
                                                                                 return "Enabled";
                                                                             else
                                                                                 return "Disabled";
@@ -684,8 +684,8 @@ namespace Event_File_Reader_9_2
                     {
                         switch (index)
                         {
-                            case (char)AltimeterIndex.mSecFreq: return "Altimeter frequency = ";
-                            case (char)AltimeterIndex.Logging: return "Altimeter Logging";
+                            case (char)AltimeterZone.Frequency: return "Altimeter frequency = ";
+                            case (char)AltimeterZone.IsLogging: return "Altimeter Logging";
                             default: return "Altimeter unknown index";
                         }
                     }
@@ -694,7 +694,7 @@ namespace Event_File_Reader_9_2
                     {
                         switch (index)
                         {
-                            case (char)GpsIndex.Logging: return "Gps Logging";
+                            case (char)GpsZone.IsLogging: return "Gps Logging";
                             default: return "Gps unknown index";
                         }
                     }

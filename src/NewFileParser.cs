@@ -792,7 +792,7 @@ namespace Event_File_Reader_9_2
             if (valueList.Count > 0) {
                 // The value passed here is the one left from the last row read, which is the end
                 // row. The list holds the real values.
-                param_display += GetParamDisplay(zone, index, value, "; ", extraParams: valueList.ToArray());
+                param_display += GetParamDisplay(zone, index, value, "; ", channelList: valueList.ToArray());
             }
 
             return param_display;
