@@ -1,0 +1,61 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using SampleRecordings;
+using Xunit;
+
+// EventRecordSet is one instance per process, so tests that load files must not run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Event_File_Reader_9_2.Tests
+{
+    /// <summary>
+    /// Temporary folders with the stand-in's sample recordings, and a way to run the program as
+    /// a user does.
+    /// </summary>
+    static class TestFiles
+    {
+        internal static string NewFolder(string name = "samples")
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "efr-tests-" + Guid.NewGuid().ToString("N"), name);
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        internal static string WriteSamples(string name = "samples")
+        {
+            string folder = NewFolder(name);
+            SampleRecordingWriter.WriteAll(folder);
+            return folder;
+        }
+
+        internal static string[] NewSet(string folder)
+        {
+            return new[] { Path.Combine(folder, "EVENT000.DF1"), Path.Combine(folder, "NEUR0000.DF1"), Path.Combine(folder, "NEUR0001.DF1") };
+        }
+
+        /// <summary>
+        /// Runs the built program with mono, answers its prompts with input, and returns the exit
+        /// code and what it printed.
+        /// </summary>
+        internal static int RunProgram(string input, out string output, params string[] args)
+        {
+            string exe = typeof(EventRecordSet).Assembly.Location;
+            var startInfo = new ProcessStartInfo("mono", "\"" + exe + "\" \"" + string.Join("\" \"", args) + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = Path.GetDirectoryName(exe)
+            };
+            using (Process process = Process.Start(startInfo))
+            {
+                process.StandardInput.Write(input);
+                process.StandardInput.Close();
+                output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+    }
+}
