@@ -213,6 +213,7 @@ namespace Event_File_Reader_9_2
         public static int LoadFiles(string[] filenames)
         {
             EventRecordSet eventRecordSet = EventRecordSet.GetInstance;
+            eventRecordSet.FileLoaded -= EventRecordSet_FileLoaded;
             eventRecordSet.FileLoaded += EventRecordSet_FileLoaded;
 
             FileCollection fc = null;
@@ -266,6 +267,7 @@ namespace Event_File_Reader_9_2
             }
 
             EventRecordSet eventRecordSet = EventRecordSet.GetInstance;
+            eventRecordSet.FileLoaded -= EventRecordSet_FileLoaded;
             eventRecordSet.FileLoaded += EventRecordSet_FileLoaded;
 
             ErrorCodeClass error = new ErrorCodeClass();
@@ -550,7 +552,7 @@ namespace Event_File_Reader_9_2
                 int k = 0;
                 foreach (var entry in entries)
                 {
-                    if (entry.Length < 1)
+                    if (entry.Trim().Length < 1)
                     {
                         continue;
                     }

@@ -425,7 +425,7 @@ namespace Event_File_Reader_9_2
                 for (int n = 0; n < t.Length; n++)
                 {
                     string compareString = t[n];
-                    if (compareString.Length < 1)
+                    if (compareString.Trim().Length < 1)
                     {
                         continue;
                     }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Event_File_Reader_9_2;
 
 namespace LibraryCaller
@@ -50,10 +51,13 @@ namespace LibraryCaller
             matlab.Initialize();
             matlab.WriteFileLoaded += (sender, e) => Console.WriteLine("WriteFileLoaded: file " + e.number);
             Console.WriteLine("LoadFiles: " + matlab.LoadFiles(set));
+            // The progress reports reach this thread through its message queue, so keep it pumped.
             while (matlab.IsTaskFinished() != 1)
             {
+                Application.DoEvents();
                 Thread.Sleep(50);
             }
+            Application.DoEvents();
             Console.WriteLine("Records: " + matlab.GetNumberOfRecords());
             Console.WriteLine("Record 0: " + string.Join(" | ", matlab.GetIndexedRecord(0)));
             Console.WriteLine("Header: " + matlab.GetHeader());
