@@ -133,7 +133,7 @@ namespace Event_File_Reader_9_2
             Task<int> task1;
             try
             {
-                task1 = events.CombineFiles(fileNames, fileName, directoryName, eventType);
+                task1 = events.CombineFiles(fileNames, fileName, directoryName, eventType, Token);
                 await task1;
                 error.ErrorStatus = (ErrorStatus)task1.Result;
                 IsCompleted = true;
