@@ -979,6 +979,11 @@ namespace Event_File_Reader_9_2
                 // bytes, not by reading fixed offsets.
                 byte[] fileBytes = File.ReadAllBytes(fileName);
                 int isError = ExtractEventBytesBlockFormat(fileBytes, id, fileName);
+                // A file without blocks is skipped after the warning, as in ParseNewFileFormat.
+                if (isError != (int)ErrorStatus.Ok)
+                {
+                    continue;
+                }
                 // Store for settingup the blocks of Data File Event Records and Data Event Records that need to be placed within the event file Event Records at specific times.
                 if (eventLogFiles.Contains(fileName) && fileList.Count() > 1)
                 {
