@@ -36,7 +36,7 @@ namespace LibraryCaller
             Console.WriteLine("Records: " + count);
 
             Console.WriteLine("== DllInterfaceFunctions, merge");
-            string merged = Path.Combine(folder, "NEURMERGED.DF1");
+            string merged = Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "merged")).FullName, "NEURMERGED.DF1");
             Console.WriteLine("CompressFiles: " + DllInterfaceFunctions.CompressFiles(new[] { set[1], set[2] }, merged));
             while (!DllInterfaceFunctions.IsCompleted)
             {
