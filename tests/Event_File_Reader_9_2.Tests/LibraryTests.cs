@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -100,29 +101,29 @@ namespace Event_File_Reader_9_2.Tests
         public void MatlabLoadsSetInBackgroundWithProgress()
         {
             string folder = TestFiles.WriteSamples();
-            using (var matlab = new EFRMatlabFunctions())
+            var filesLoaded = new List<int>();
+            // A caller with a message loop, which is where the progress reports arrive.
+            TestFiles.RunOnUiThread(() =>
             {
-                var filesLoaded = new List<int>();
-                matlab.Initialize();
-                matlab.WriteFileLoaded += (sender, e) => filesLoaded.Add(e.number);
-
-                Assert.Equal(0, matlab.LoadFiles(TestFiles.NewSet(folder)));
-                DateTime end = DateTime.Now.AddSeconds(30);
-                while ((matlab.IsTaskFinished() != 1 || filesLoaded.Count < 3) && DateTime.Now < end)
+                using (var matlab = new EFRMatlabFunctions())
                 {
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
+                    matlab.Initialize();
+                    matlab.WriteFileLoaded += (sender, e) => filesLoaded.Add(e.number);
 
-                Assert.Equal(new[] { 1, 2, 3 }, filesLoaded);
-                Assert.Equal(22, matlab.GetNumberOfRecords());
-                Assert.Equal("Startup", matlab.GetIndexedRecord(0)[1]);
-                float[] values = matlab.GetFileEventValues();
-                Assert.Equal(new[] { 1f, 0f, 2f, 16f, 3f, 800f }, new[] { values[0], values[1], values[2], values[3], values[4], values[5] });
-                Assert.Throws<ArgumentOutOfRangeException>(() => matlab.GetIndexedRecord(22));
-                Assert.Throws<Exception>(() => matlab.ModifyDecimalDelimiter(7));
-                Assert.Equal(3, matlab.LoadFiles(new[] { Path.Combine(folder, "x.txt") }));
-            }
+                    Assert.Equal(0, matlab.LoadFiles(TestFiles.NewSet(folder)));
+                    TestFiles.PumpUntil(() => matlab.IsTaskFinished() == 1 && filesLoaded.Count == 3);
+
+                    Assert.Equal(22, matlab.GetNumberOfRecords());
+                    Assert.Equal("Startup", matlab.GetIndexedRecord(0)[1]);
+                    float[] values = matlab.GetFileEventValues();
+                    Assert.Equal(new[] { 1f, 0f, 2f, 16f, 3f, 800f }, new[] { values[0], values[1], values[2], values[3], values[4], values[5] });
+                    Assert.Throws<ArgumentOutOfRangeException>(() => matlab.GetIndexedRecord(22));
+                    Assert.Throws<Exception>(() => matlab.ModifyDecimalDelimiter(7));
+                    Assert.Equal(3, matlab.LoadFiles(new[] { Path.Combine(folder, "x.txt") }));
+                }
+                return Task.CompletedTask;
+            });
+            Assert.Equal(new[] { 1, 2, 3 }, filesLoaded);
         }
     }
 }

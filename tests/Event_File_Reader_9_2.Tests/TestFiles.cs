@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using SampleRecordings;
 using Xunit;
 
@@ -56,6 +59,63 @@ namespace Event_File_Reader_9_2.Tests
                 process.WaitForExit();
                 return process.ExitCode;
             }
+        }
+
+        /// <summary>
+        /// One thread with a message loop for every test that needs one: Mono's WinForms sends all
+        /// posts of WindowsFormsSynchronizationContext to the thread that first created one.
+        /// </summary>
+        private static readonly Lazy<SynchronizationContext> uiContext = new Lazy<SynchronizationContext>(() =>
+        {
+            SynchronizationContext context = null;
+            using (var ready = new ManualResetEventSlim())
+            {
+                var thread = new Thread(() =>
+                {
+                    context = new WindowsFormsSynchronizationContext();
+                    SynchronizationContext.SetSynchronizationContext(context);
+                    ready.Set();
+                    Application.Run();
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+                ready.Wait();
+            }
+            return context;
+        });
+
+        /// <summary>
+        /// Runs body on the message-loop thread, so its awaits come back there, and waits for it,
+        /// rethrowing what it threw.
+        /// </summary>
+        internal static void RunOnUiThread(Func<Task> body)
+        {
+            var done = new TaskCompletionSource<bool>();
+            uiContext.Value.Post(async state =>
+            {
+                try
+                {
+                    await body();
+                    done.SetResult(true);
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            }, null);
+            done.Task.GetAwaiter().GetResult();
+        }
+
+        internal static void PumpUntil(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            Assert.True(condition(), "timed out");
         }
     }
 }
