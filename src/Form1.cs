@@ -176,7 +176,7 @@ namespace Event_File_Reader_9_2
                 eventDisplaySettings.SetWarningsInfo(records);
                 loadedRecords = records;
                 loadedFileName = filesRead[0];
-                txt_Header.Text = NormalizeLineBreaks(records[0].Header);
+                txt_Header.Text = records[0].Header;
                 Text = windowTitle + " - " + Path.GetFileName(filesRead[0]) + (filesRead.Length > 1 ? " (+" + (filesRead.Length - 1) + " files)" : "");
                 RefreshEventGrid();
                 lbl_Status.Text = string.Format("Loaded {0} event records from {1} file(s). {2}", records.Count - 1, filesRead.Length, ShownRecordsText());
@@ -206,15 +206,7 @@ namespace Event_File_Reader_9_2
             }
 
             var errorCodeClass = new ErrorCodeClass();
-            try
-            {
-                CSVWriter.WriteToCSVFile(path, loadedRecords, eventDisplaySettings, ProgramRunType.WindowsForm, errorCodeClass, SelectedDelimiter);
-            }
-            catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException || ex is System.Security.SecurityException)
-            {
-                // Bad path names are not caught by CSVWriter.
-                errorCodeClass.ErrorStatus = ErrorStatus.FailedToWriteToCSV;
-            }
+            CSVWriter.WriteToCSVFile(path, loadedRecords, eventDisplaySettings, ProgramRunType.WindowsForm, errorCodeClass, SelectedDelimiter);
 
             if (errorCodeClass.ErrorStatus == ErrorStatus.Ok)
             {
@@ -337,34 +329,14 @@ namespace Event_File_Reader_9_2
         /// </summary>
         private void LoadSettings()
         {
-            try
+            if (File.Exists(settingsPath) && eventDisplaySettings.ReadSettingsFromFile(settingsPath))
             {
-                if (File.Exists(settingsPath) && eventDisplaySettings.ReadSettingsFromFile(settingsPath))
-                {
-                    return;
-                }
-                eventDisplaySettings.CreateDefaultSettingsFile(settingsPath);
-                if (eventDisplaySettings.ReadSettingsFromFile(settingsPath))
-                {
-                    return;
-                }
+                return;
+            }
+            eventDisplaySettings.CreateDefaultSettingsFile(settingsPath);
+            if (!eventDisplaySettings.ReadSettingsFromFile(settingsPath))
+            {
                 ReportFailure(ErrorStatus.CorruptedSettingsFile);
-            }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
-            {
-                showMessage("Error: The settings file " + settingsPath + " could not be read or written. " + ex.Message, "Settings");
-            }
-        }
-
-        private void SaveSettings()
-        {
-            try
-            {
-                eventDisplaySettings.WriteSettingsToIniFile(settingsPath);
-            }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
-            {
-                lbl_Status.Text = "The settings could not be saved to " + settingsPath + ": " + ex.Message;
             }
         }
 
@@ -534,8 +506,7 @@ namespace Event_File_Reader_9_2
             {
                 lbl_Status.Text = ShownRecordsText();
             }
-            // A failed save puts its own text in the status line.
-            SaveSettings();
+            eventDisplaySettings.WriteSettingsToIniFile(settingsPath);
         }
 
         private string ShownRecordsText()
@@ -544,12 +515,10 @@ namespace Event_File_Reader_9_2
         }
 
         /// <summary>
-        /// Refills the grid from the loaded records with the current settings, keeping the scroll
-        /// position where it can.
+        /// Refills the grid from the loaded records with the current settings.
         /// </summary>
         private void RefreshEventGrid()
         {
-            int firstRow = dgv_Events.Rows.Count > 0 ? dgv_Events.FirstDisplayedScrollingRowIndex : -1;
             dgv_Events.SuspendLayout();
             dgv_Events.Rows.Clear();
             if (loadedRecords != null)
@@ -565,18 +534,6 @@ namespace Event_File_Reader_9_2
                 dgv_Events.Rows.AddRange(gridRows);
             }
             dgv_Events.ResumeLayout();
-
-            if (firstRow >= 0 && dgv_Events.Rows.Count > 0)
-            {
-                try
-                {
-                    dgv_Events.FirstDisplayedScrollingRowIndex = Math.Min(firstRow, dgv_Events.Rows.Count - 1);
-                }
-                catch (InvalidOperationException)
-                {
-                    // The grid cannot scroll before it is laid out; keep it at the top.
-                }
-            }
         }
 
         /// <summary>
@@ -627,15 +584,6 @@ namespace Event_File_Reader_9_2
                 });
             }
             return rows;
-        }
-
-        private static string NormalizeLineBreaks(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                return "";
-            }
-            return text.Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", Environment.NewLine);
         }
 
         private void ReportFailure(ErrorStatus status)
