@@ -1025,10 +1025,9 @@ namespace Event_File_Reader_9_2
 
             // Set continuation events
             SetContinuationEvents(eventRecords);
-            // Set events into active events list
+            // Set events into active events list. The set is finished only once SortEventsByTime
+            // has run.
             this.EventRecords = DeepCopyEventRecords.CopyEventRecords(eventRecords);
-
-            instance.isFinishedProcessing = true;
 
             return errorCodeClass;
         }
