@@ -48,14 +48,14 @@ namespace Event_File_Reader_9_2.Tests
             {
                 Assert.Equal(0, DllInterfaceFunctions.CompressFiles(dataFiles, merged));
                 WaitForMerge();
-                TestFiles.PumpUntil(() => output.ToString().Contains("File 2 loaded"));
+                // The progress lines are posted to the thread pool, so they may come in any order.
+                TestFiles.PumpUntil(() => output.ToString().Contains("File 1 loaded") && output.ToString().Contains("File 2 loaded"));
             }
             finally
             {
                 Console.SetOut(console);
             }
 
-            Assert.Contains("File 1 loaded", output.ToString());
             Assert.Equal(LoadedRecords(dataFiles), LoadedRecords(merged));
         }
 
