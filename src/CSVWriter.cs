@@ -33,41 +33,14 @@ namespace Event_File_Reader_9_2
                 {
                     // Record 0 supplies only the header line and is never written as a row.
                     var eventRecord = eventRecords[i];
-                    // The record-type setting is the default. Information events are then decided
-                    // only by InformationRecord, and Din status events by FilterDinEvent.
-                    bool displayRecord = eventDisplaySettings.RetrieveStatusFromRecordType(eventRecord.EventTypeLogRecord);
-
-                    // check information log in further details
-                    if (eventRecord.EventType.Equals("Information"))
-                    {
-                        if (eventDisplaySettings.InformationRecord)
-                        {
-                            displayRecord = true;
-                        }
-                        else
-                        {
-                            displayRecord = false;
-                        }
-                    }
-                    // Din status rows use the filtered text in place of Details. An empty result
-                    // skips the row, whatever displayRecord is.
-                    if (eventRecord.EventTypeLogRecord == LogRecordFormats.DinStatusRecord)
-                    {
-                        string dinRecordToPrint = eventDisplaySettings.FilterDinEvent(eventRecord, displayRecord);
-                        if (!dinRecordToPrint.Equals(""))
-                        {
-                            string rowValueSeparatedByComma = AssembleRowToWrite(delimiter, eventRecord, dinRecordToPrint);
-                            sw.WriteLine(rowValueSeparatedByComma);
-                            // Flushing each row keeps the rows written so far on disk if a later
-                            // row fails.
-                            sw.Flush();
-                        }
-                    }
-                    else if (displayRecord)
+                    string details = GetDetailsToWrite(eventRecord, eventDisplaySettings);
+                    if (details != null)
                     {
                         // write all those that are selected
-                        string rowValueSeparatedByComma = AssembleRowToWrite(delimiter, eventRecord, eventRecord.Details);
+                        string rowValueSeparatedByComma = AssembleRowToWrite(delimiter, eventRecord, details);
                         sw.WriteLine(rowValueSeparatedByComma);
+                        // Flushing each row keeps the rows written so far on disk if a later
+                        // row fails.
                         sw.Flush();
                     }
                 }
@@ -118,6 +91,38 @@ namespace Event_File_Reader_9_2
                 // Runs on every path, including after an exception.
                 sw?.Dispose();
             }
+        }
+
+        /// <summary>
+        /// The details text that the row of eventRecord is written with, or null when the settings
+        /// hide the row. The main window shows the same rows.
+        /// </summary>
+        internal static string GetDetailsToWrite(EventRecord eventRecord, EventDisplaySettings eventDisplaySettings)
+        {
+            // The record-type setting is the default. Information events are then decided
+            // only by InformationRecord, and Din status events by FilterDinEvent.
+            bool displayRecord = eventDisplaySettings.RetrieveStatusFromRecordType(eventRecord.EventTypeLogRecord);
+
+            // check information log in further details
+            if (eventRecord.EventType.Equals("Information"))
+            {
+                if (eventDisplaySettings.InformationRecord)
+                {
+                    displayRecord = true;
+                }
+                else
+                {
+                    displayRecord = false;
+                }
+            }
+            // Din status rows use the filtered text in place of Details. An empty result
+            // skips the row, whatever displayRecord is.
+            if (eventRecord.EventTypeLogRecord == LogRecordFormats.DinStatusRecord)
+            {
+                string dinRecordToPrint = eventDisplaySettings.FilterDinEvent(eventRecord, displayRecord);
+                return dinRecordToPrint.Equals("") ? null : dinRecordToPrint;
+            }
+            return displayRecord ? eventRecord.Details ?? "" : null;
         }
 
         /// <summary>

@@ -538,10 +538,7 @@ namespace Event_File_Reader_9_2
 
         /// <summary>
         /// The rows CSVWriter.WriteToCSVFile would write with the current settings, each as the six
-        /// column texts formatted as CSVWriter formats them. The rule is CSVWriter's: from record 1
-        /// on, the record type's setting, overridden by InformationRecord for "Information" events;
-        /// Din status rows show FilterDinEvent's text in place of Details and are hidden when it is
-        /// empty.
+        /// column texts formatted as CSVWriter formats them, from record 1 on.
         /// </summary>
         private List<string[]> GetRowsToDisplay(List<EventRecord> eventRecords)
         {
@@ -549,26 +546,8 @@ namespace Event_File_Reader_9_2
             for (int i = 1; i < eventRecords.Count; i++)
             {
                 EventRecord eventRecord = eventRecords[i];
-                bool displayRecord = eventDisplaySettings.RetrieveStatusFromRecordType(eventRecord.EventTypeLogRecord);
-                if (eventRecord.EventType.Equals("Information"))
-                {
-                    displayRecord = eventDisplaySettings.InformationRecord;
-                }
-
-                string details;
-                if (eventRecord.EventTypeLogRecord == LogRecordFormats.DinStatusRecord)
-                {
-                    details = eventDisplaySettings.FilterDinEvent(eventRecord, displayRecord);
-                    if (details.Equals(""))
-                    {
-                        continue;
-                    }
-                }
-                else if (displayRecord)
-                {
-                    details = eventRecord.Details;
-                }
-                else
+                string details = CSVWriter.GetDetailsToWrite(eventRecord, eventDisplaySettings);
+                if (details == null)
                 {
                     continue;
                 }
