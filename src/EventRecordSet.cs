@@ -194,9 +194,9 @@ namespace Event_File_Reader_9_2
         private void SortEvents()
         {
             int fileIndex = 0;
-            // This is the number of milliseconds in a day. It is the upper bound for the last
-            // recording start, which has no next event, and the offset applied once the data-file
-            // times wrap past midnight.
+            // This is the number of milliseconds in a day, the offset applied to times past
+            // midnight. Two of them bound the last recording start, which has no next event, so
+            // that its blocks past midnight still fall within it.
             int msPerDay = 86400000;
 
             List<int> eventRecordingStartIndices = new List<int>();
@@ -238,7 +238,7 @@ namespace Event_File_Reader_9_2
                     }
                     else
                     {
-                        nextEventTimestamps.Add(msPerDay);
+                        nextEventTimestamps.Add(2 * msPerDay);
                     }
                 }
             }
@@ -262,20 +262,20 @@ namespace Event_File_Reader_9_2
                     int dataStartTime = (int)DataEventRecords[listIndex][0].TimeMsFromMidnight;
 
                     // A data block whose first time equals the recording start belongs to that
-                    // start. startListIndex does not move here, so a later start can also test
-                    // this block.
+                    // start, and later starts search only the blocks after it.
                     if (dataStartTime == eventRecordingStartIndices[startingTime])
                     {
                         groupedByFileIndex[startingTime].Add(listIndex);
                         timesNotFound.Add(dataStartTime);
+                        startListIndex = listIndex + 1;
                     }
                     else
                     {
                         if (listIndex > 0)
                         {
                             // When a block starts earlier than the block before it, the data has
-                            // crossed midnight. From then on, within this start, both compared
-                            // times are shifted by a day.
+                            // crossed midnight. From then on, within this start, a block time
+                            // earlier than the recording start is shifted by a day.
                             if (dataStartTime < DataEventRecords[listIndex - 1][0].TimeMsFromMidnight)
                             {
                                 isInNewDay = true;
@@ -284,9 +284,13 @@ namespace Event_File_Reader_9_2
                             float relativeTimeStampOfRecordingSourceFile = dataStartTime; // Convert int to float
                         float relativeTimeStampOfDataFile = nextEventTimestamps[startingTime]; // Convert int to float
 
-                        if (isInNewDay)
+                        if (isInNewDay && relativeTimeStampOfRecordingSourceFile < eventRecordingStartIndices[startingTime])
                         {
                             relativeTimeStampOfRecordingSourceFile += msPerDay;
+                        }
+                        // A next event earlier than the recording start lies past midnight.
+                        if (relativeTimeStampOfDataFile < eventRecordingStartIndices[startingTime])
+                        {
                             relativeTimeStampOfDataFile += msPerDay;
                         }
 
@@ -313,6 +317,7 @@ namespace Event_File_Reader_9_2
                         DataEventRecords[i][j].EventType.Equals("Mode change"))
                     {
                         DataEventRecords[i].RemoveAt(j);
+                        j--;
                     }
                 }
             }
@@ -430,6 +435,13 @@ namespace Event_File_Reader_9_2
                             bool foundMatch = false;
                             do
                             {
+                                // The header row has no event type. A continuation with no text
+                                // row before it is kept as its own row.
+                                if (EventRecords[record].EventType is null)
+                                {
+                                    this.EventRecords.Add(eventRecord);
+                                    break;
+                                }
                                 if (EventRecords[record].EventType.Equals("Free text") ||
                                     EventRecords[record].EventType.Equals("PC-generated comment"))
                                 {
@@ -684,13 +696,13 @@ namespace Event_File_Reader_9_2
                             eventRecords.Add(er);
                             continue;
                         }
-                        // A merged parent longer than 100 characters is removed from the end of
-                        // the list and added back as split rows.
+                        // A merged parent longer than 100 characters is replaced in place by its
+                        // split rows.
                         if (eventRecords[parentRecord].Details.Length > 100)
                         {
                             EventRecord temp = eventRecords[parentRecord];
-                            eventRecords.RemoveAt(eventRecords.Count - 1);
-                            eventRecords = SplitEventRecord(temp, eventIndex, 100, eventRecords);
+                            eventRecords.RemoveAt(parentRecord);
+                            eventRecords.InsertRange(parentRecord, SplitEventRecord(temp, eventIndex, 100, new List<EventRecord>()));
                         }
                         eventIndex++;
                         continue;
@@ -755,8 +767,8 @@ namespace Event_File_Reader_9_2
             int eventNumber = 0;
             for (int eventByteIndex = 0; eventByteIndex < eventIndices.Count; eventByteIndex++)
             {
-                er.EventNumber = eventNumber;
                 ParseThisEvent(ref er, eventIndices[eventByteIndex], ref previousFileNumber, ref nextFileNumber, ref previousFileTimestamp, ref nextFileTimestamp);
+                er.EventNumber = eventNumber;
 
                 if (er.EventType.Equals("Continuation record"))
                 {
@@ -847,8 +859,8 @@ namespace Event_File_Reader_9_2
             else if (eventRecords[eventRecord].Details.Length > maxCharsPerLine)
             {
                 EventRecord temp = eventRecords[eventRecord];
-                eventRecords.RemoveAt(eventRecords.Count - 1);
-                eventRecords = SplitEventRecord(temp, count, maxCharsPerLine, eventRecords);
+                eventRecords.RemoveAt(eventRecord);
+                eventRecords.InsertRange(eventRecord, SplitEventRecord(temp, count, maxCharsPerLine, new List<EventRecord>()));
             }
         }
 
@@ -1034,7 +1046,8 @@ namespace Event_File_Reader_9_2
 
         /// <summary>
         /// Gives each run of rows that starts at a recording-parameters row the FileIndex of the
-        /// next new-file record. The scan then resumes at that new-file record.
+        /// next new-file record, or of the last row when none follows. The scan then resumes at
+        /// that record.
         /// </summary>
         private void SetContinuationEvents(List<EventRecord> eventRecords)
         {
@@ -1049,7 +1062,7 @@ namespace Event_File_Reader_9_2
                 {
                     EventRecord lastEvent = temp;
                     int eventIndex = i;
-                    while (lastEvent.EventTypeLogRecord != LogRecordFormats.NewFileRecord && eventIndex < eventRecords.Count)
+                    while (lastEvent.EventTypeLogRecord != LogRecordFormats.NewFileRecord && eventIndex < eventRecords.Count - 1)
                     {
                         eventRecordSingleFile.Add(lastEvent);
                         eventIndex++;
@@ -1078,6 +1091,11 @@ namespace Event_File_Reader_9_2
         {
             var fileStartTimes = GetFileStartTimes(eventRecords);
             var recordings = GetRecordings(eventRecords);
+            // Without a file start there is no file to assign, and every row keeps its index.
+            if (fileStartTimes.Length == 0)
+            {
+                return;
+            }
 
             const int defaultFileIndex = 99999;
 

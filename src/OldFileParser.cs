@@ -181,10 +181,10 @@ namespace Event_File_Reader_9_2
                     decimal amplitude2;
                     uint pulseCount;
 
-                    // The low nibble of parameters is electrode 1, and the high byte is the pulse
-                    // count.
+                    // The low nibble of parameters is electrode 1, the next nibble electrode 2,
+                    // and the high byte is the pulse count.
                     electrode1 = (uint)(parameters & 0x0F);
-                    electrode2 = (uint)(parameters & 0xF0);
+                    electrode2 = (uint)((parameters & 0xF0) >> 4);
                     // Raw counts are scaled by StimPeriod/1e6. For example, StimPeriod 500000 and
                     // a raw value of 40 give 0.5 * 40 = 20 us.
                     phaseWidth1 = (StimPeriod / 1000000M) * BitConverter.ToUInt16(payloadByteArray, 0);

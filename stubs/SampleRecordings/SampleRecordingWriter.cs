@@ -13,7 +13,8 @@ namespace SampleRecordings
 {
     /// <summary>
     /// Writes the sample recordings. All numbers are little-endian. Times are whole milliseconds
-    /// from midnight, so equal times compare equal after the readers scale them.
+    /// from midnight, so equal times compare equal after the readers scale them. The new-format
+    /// record and block builders are public, so that tests can write other recordings.
     /// </summary>
     public static class SampleRecordingWriter
     {
@@ -90,8 +91,8 @@ namespace SampleRecordings
         private const uint AdcResolutionValue = 195;         // 0.195 uV
         private const uint RadioFrequencyHz = 915000000;
         private const uint StandardRangeRate = 2;
-        private const byte FlightMode = 2;
-        private const byte RecordingFlag = 2;
+        public const byte FlightMode = 2;
+        public const byte RecordingFlag = 2;
 
         /// <summary>
         /// Creates folder if needed and writes LOG.NLE, EVENT000.DF1, NEUR0000.DF1 and
@@ -335,7 +336,7 @@ namespace SampleRecordings
         /// One event record: marker, record length (from the marker), type, 0, ticks (600000
         /// per ms), then the details.
         /// </summary>
-        private static byte[] NewRecord(char type, uint ms, byte[] details)
+        public static byte[] NewRecord(char type, uint ms, byte[] details)
         {
             return Build(w =>
             {
@@ -352,7 +353,7 @@ namespace SampleRecordings
         /// File-start details: FAT date, file index, channel count, parameter rows ended by the
         /// end row, then the channel map (zone 7, index 255, one ushort per channel, 0xFFFF).
         /// </summary>
-        private static byte[] FileStart(ushort fileIndex)
+        public static byte[] FileStart(ushort fileIndex)
         {
             return Build(w =>
             {
@@ -375,7 +376,7 @@ namespace SampleRecordings
         /// <summary>
         /// Mode-change details: current mode and flags, next mode and flags (flag 2 = recording).
         /// </summary>
-        private static byte[] ModeChange(byte currentMode, byte currentFlags, byte nextMode, byte nextFlags)
+        public static byte[] ModeChange(byte currentMode, byte currentFlags, byte nextMode, byte nextFlags)
         {
             return new[] { currentMode, currentFlags, nextMode, nextFlags };
         }
@@ -386,7 +387,7 @@ namespace SampleRecordings
         /// entries of type, offset and size, only the first used), the event partition at 108
         /// and zeros to the block end.
         /// </summary>
-        private static byte[] BuildBlockFile(params byte[][] records)
+        public static byte[] BuildBlockFile(params byte[][] records)
         {
             byte[] events = records.SelectMany(r => r).ToArray();
             CheckMarkers(events, records);
@@ -468,7 +469,7 @@ namespace SampleRecordings
             ParamRow(w, EndZone, EndIndex, 0xFFFFFFFF);
         }
 
-        private static byte[] UShort(ushort value)
+        public static byte[] UShort(ushort value)
         {
             return BitConverter.GetBytes(value);
         }
@@ -484,7 +485,7 @@ namespace SampleRecordings
         /// <summary>
         /// Milliseconds from midnight.
         /// </summary>
-        private static uint Ms(int hours, int minutes, int seconds, int milliseconds)
+        public static uint Ms(int hours, int minutes, int seconds, int milliseconds)
         {
             return (uint)((((hours * 60) + minutes) * 60 + seconds) * 1000 + milliseconds);
         }
@@ -492,7 +493,7 @@ namespace SampleRecordings
         /// <summary>
         /// Runs write on a little-endian BinaryWriter and returns the bytes written.
         /// </summary>
-        private static byte[] Build(Action<BinaryWriter> write)
+        public static byte[] Build(Action<BinaryWriter> write)
         {
             using (var stream = new MemoryStream())
             {
