@@ -68,8 +68,6 @@ namespace Event_File_Reader_9_2
                     return "Tone generated";
                 case LogRecordFormats.WarningRecord:
                     return "Warning";
-                // "Event logging error" has no case in GetEventFromString, so this text maps back
-                // to UnknownEventRecord.
                 case LogRecordFormats.EventLoggingErrorRecord:
                     return "Event logging error";
                 case LogRecordFormats.QuickTestRecord:
@@ -139,6 +137,8 @@ namespace Event_File_Reader_9_2
                     return LogRecordFormats.BeepRecord;
                 case "Warning":
                     return LogRecordFormats.WarningRecord;
+                case "Event logging error":
+                    return LogRecordFormats.EventLoggingErrorRecord;
                 case "General check":
                     return LogRecordFormats.QuickTestRecord;
                 // "Unknown event type", any unlisted text and null all end up here.
