@@ -411,9 +411,8 @@ namespace Event_File_Reader_9_2
                 }
             }
 
-            // With exactly one entry, even a type-1 error is relabelled as Information. With two
-            // or more entries, errors are never relabelled.
-            if (warningEvents.Count == 1)
+            // A lone warning is relabelled as Information. Errors are never relabelled.
+            if (warningEvents.Count == 1 && warningEvents[0].EventTypeLogRecord == LogRecordFormats.WarningRecord)
             {
                 warningEvents[0].EventType = InfoString;
             }

@@ -48,10 +48,8 @@ namespace Event_File_Reader_9_2
                     switch (paramName)
                     {
                         case SystemZone.SanityCheck: return "";
-                        // For example, 1234 gives "1.234". A whole value such as 2000 converts to
-                        // "2", which PadRight turns into "2000", so round thousands lose their
-                        // decimal point.
-                        case SystemZone.SwVersion: return Convert.ToString((decimal)value / 1000).PadRight(4, '0');
+                        // For example, 1234 gives "1.234", 1200 gives "1.20" and 2000 gives "2.00".
+                        case SystemZone.SwVersion: return ((decimal)value / 1000).ToString("0.0##").PadRight(4, '0');
                         // This pads to at least two digits, so 7 shows as "07". Values of 100 or
                         // more are left as they are.
                         case SystemZone.ModuleId: return Convert.ToString(value).PadLeft(2, '0');
@@ -313,10 +311,7 @@ namespace Event_File_Reader_9_2
 
                 case (char)ParamZones.Altimeter: switch (index)
                                                  {
-                                                     // The label is built into the value here, and
-                                                     // GetParamName also returns a label ending in " = ",
-                                                     // so this parameter prints its prefix twice.
-                                                     case (char)AltimeterZone.Frequency: return "Altimeter frequency = " + value.ToString();
+                                                     case (char)AltimeterZone.Frequency: return value.ToString();
                                                     case (char)AltimeterZone.IsLogging:   if (value == 1)
                                                                                             return "Enabled";
                                                                                         else
@@ -381,10 +376,9 @@ namespace Event_File_Reader_9_2
         protected string GetParamDisplay(char zone, char index, uint value, string delimiter, int[] channelList = null)
         {
             string displayString;
-            // This parameter is replaced by a fixed text. The value is ignored, and no delimiter
-            // is appended.
+            // This parameter is replaced by a fixed text. The value is ignored.
             if (zone == 0 && index == 4)
-                displayString = "Clocks synchronized";
+                displayString = "Clocks synchronized" + delimiter;
             else if (zone == 2 && index == 43)
             {
                 string description;
@@ -471,9 +465,7 @@ namespace Event_File_Reader_9_2
                             case SystemZone.SelfTimedLogEnable: return "Self timed log enabled";
                             case SystemZone.SelfTimedNumberOfCycles: return "Self timed number of cycles";
                             case SystemZone.WriteSelfTimingToFlash: return "Write self timing to flash";
-                            // The hardware version gets an empty name, so its display line starts
-                            // with " = ".
-                            case SystemZone.HwVersion: return "";
+                            case SystemZone.HwVersion: return "Hardware version";
                             case SystemZone.TransmissionDelay: return "Transmission delay";
                             case SystemZone.RTKEnabled: return "RTK enabled";
                             default: return String.Format("Unknown Parameter: Zone = {0} Index = {1}", (int)zone, (int)index);
@@ -684,7 +676,7 @@ namespace Event_File_Reader_9_2
                     {
                         switch (index)
                         {
-                            case (char)AltimeterZone.Frequency: return "Altimeter frequency = ";
+                            case (char)AltimeterZone.Frequency: return "Altimeter frequency";
                             case (char)AltimeterZone.IsLogging: return "Altimeter Logging";
                             default: return "Altimeter unknown index";
                         }
@@ -738,7 +730,7 @@ namespace Event_File_Reader_9_2
                         StimZone par = (StimZone)index;
                         switch (par)
                         {
-                            case StimZone.ClockPeriod: return "uV";
+                            case StimZone.ClockPeriod: return "us";
                             case StimZone.DacResolution: return "uV";
                             case StimZone.ImpedanceResult: return "kOhms";
                             case StimZone.SeriesResistance: return "Ohms";
@@ -757,7 +749,7 @@ namespace Event_File_Reader_9_2
                             case DStreamZone.SettleThresholdHigh: return "uV";
                             case DStreamZone.SettleTimerResolution: return "nV";
                             case DStreamZone.SettleTime: return "uV";
-                            case DStreamZone.MonitorAdcPeriod: return "uV";
+                            case DStreamZone.MonitorAdcPeriod: return "us";
                             case DStreamZone.BwSel: return "Hz";
                             case DStreamZone.AudioSamplingRateHz: return "Hz";
                             case DStreamZone.AudioLpfFrequency: return " kHz";

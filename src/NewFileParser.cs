@@ -398,8 +398,8 @@ namespace Event_File_Reader_9_2
                         char next_rmode_flags = (char)details[3];
 
                         string old_mode_display = "";
-                        // When the mode changes, only the mode text is returned. The recording
-                        // flags are compared only when the mode stays the same.
+                        // When the mode changes, the mode text is returned, followed by the
+                        // recording start or stop when the recording flags change too.
                         if (next_rmode != current_rmode) {
                             switch ((Modes)next_rmode)
 
@@ -420,7 +420,7 @@ namespace Event_File_Reader_9_2
                             String logString = "Entered " + old_mode_display + " mode";
 
                             if (next_rmode_flags != current_rmode_flags) {
-                                logString += " and ";
+                                logString += " and " + (((next_rmode_flags & 2) >> 1) != 0 ? "started recording" : "stopped recording");
                             }
 
                             return logString;
@@ -599,12 +599,12 @@ namespace Event_File_Reader_9_2
 
                         string quickTestString = string.Format(":BV={0}V RSSI={1}"
                             + " Mode={2} CD={3} FU={4} DB={5}",
-                            buttonTemperature,
+                            battery_voltage,
                             rssi,
                             operatingMode,
-                            battery_voltage,
-                            dropped_blocks,
-                            impedanceDisplay);
+                            buttonTemperature,
+                            impedanceDisplay,
+                            dropped_blocks);
 
                         return quickTestString;
 
@@ -652,8 +652,9 @@ namespace Event_File_Reader_9_2
             GetZoneIndexValue(details, byteIndex, out zone, out index, out value);
 
             // The zone and index of the third row are not checked, and its value is always taken
-            // as the headstage.
+            // as the headstage. byteIndex moves past it too.
             uint headstageValue = value;
+            byteIndex += 6;
 
             return paramName + GenerateLoggerTypeString(deviceId, hwVersion, headstageValue) + "; ";
         }
