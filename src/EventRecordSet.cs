@@ -454,7 +454,8 @@ namespace Event_File_Reader_9_2
                                 }
                             } while (!foundMatch || record < 0);
                         }
-                        else if (eventRecord.EventTypeLogRecord == LogRecordFormats.RecordingParamsRecord)
+                        // Parameters with fewer than two semicolons stay one row.
+                        else if (eventRecord.EventTypeLogRecord == LogRecordFormats.RecordingParamsRecord && eventRecord.Details.AllIndexesOf(";").Count > 1)
                         {
                             // Split it up for datatable limitations
                             List<int> semicolons = eventRecord.Details.AllIndexesOf(";");

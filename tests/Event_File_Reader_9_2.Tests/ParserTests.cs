@@ -28,18 +28,13 @@ namespace Event_File_Reader_9_2.Tests
         }
 
         /// <summary>
-        /// The sample LOG.NLE with its first record of type from made a record of type to.
+        /// The sample LOG.NLE with patch applied at the type byte of its first record of type.
         /// </summary>
-        private static string[] OldLogWith(char from, char to, ushort? parameters = null)
+        private static string[] OldLogWith(char type, Action<byte[], int> patch)
         {
             string path = Path.Combine(TestFiles.WriteSamples(), OldLogFileName);
             byte[] log = File.ReadAllBytes(path);
-            int at = Enumerable.Range(0, log.Length - 1).First(i => log[i] == from && log[i + 1] == 0x1D);
-            log[at] = (byte)to;
-            if (parameters.HasValue)
-            {
-                BitConverter.GetBytes(parameters.Value).CopyTo(log, at - 2);
-            }
+            patch(log, Enumerable.Range(0, log.Length - 1).First(i => log[i] == type && log[i + 1] == 0x1D));
             File.WriteAllBytes(path, log);
             return new[] { path };
         }
@@ -61,15 +56,29 @@ namespace Event_File_Reader_9_2.Tests
         }
 
         [Fact]
-        public void OldLogReadsStimulusContinuationWithoutTextAndLogWithoutFileStart()
+        public void OldLogReadsStimulusContinuationWithoutTextOneParameterAndLogWithoutFileStart()
         {
-            List<EventRecord> stimulus = Read(OldLogWith('M', 'S', 0x0121));
+            List<EventRecord> stimulus = Read(OldLogWith('M', (log, at) =>
+            {
+                log[at] = (byte)'S';
+                BitConverter.GetBytes((ushort)0x0121).CopyTo(log, at - 2);
+            }));
             Assert.Contains("Electrode1 = 1; Electrode2 = 2;", stimulus.Single(x => x.EventType == "Stimulus").Details);
 
-            List<EventRecord> continuation = Read(OldLogWith('T', 'A'));
+            List<EventRecord> continuation = Read(OldLogWith('T', (log, at) => log[at] = (byte)'A'));
             Assert.Equal(FreeTextContinuation, continuation.Single(x => x.EventType == "Continuation record").Details.Trim());
 
-            List<EventRecord> noFileStart = Read(OldLogWith('F', 'A'));
+            // Only the first parameter row is left; the rest of the payload is padding.
+            List<EventRecord> oneParameter = Read(OldLogWith('N', (log, at) =>
+            {
+                for (int i = at + 8; i < at + 34; i++)
+                {
+                    log[i] = 0xFF;
+                }
+            }));
+            Assert.Equal("Sampling Period = 800us; ", oneParameter.Single(x => x.EventType == "Recording parameters").Details);
+
+            List<EventRecord> noFileStart = Read(OldLogWith('F', (log, at) => log[at] = (byte)'A'));
             Assert.Equal(17, noFileStart.Count);
         }
 
