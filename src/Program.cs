@@ -58,7 +58,7 @@ namespace Event_File_Reader_9_2
                         }
                         else
                         {
-                            ProcessFiles(fileCollection);
+                            statusOfExit = ProcessFiles(fileCollection);
                         }
                         break;
 
@@ -78,7 +78,7 @@ namespace Event_File_Reader_9_2
                         }
                         else
                         {
-                            ProcessFiles(fileCollection);
+                            statusOfExit = ProcessFiles(fileCollection);
                         }
                         break;
                     default:

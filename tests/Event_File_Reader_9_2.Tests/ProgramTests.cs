@@ -63,6 +63,19 @@ namespace Event_File_Reader_9_2.Tests
         }
 
         [Fact]
+        public void ExportThatCannotWriteItsCsvExitsWithItsErrorStatus()
+        {
+            string folder = TestFiles.WriteSamples();
+            string csv = Path.Combine(folder, "missing", "out.csv");
+
+            int exitCode = TestFiles.RunProgram("y\n", out string output, Path.Combine(folder, "LOG.NLE"), csv);
+
+            Assert.Equal((int)ErrorStatus.FailedToWriteToCSV, exitCode);
+            Assert.Contains("Failed to write file to CSV.", output);
+            Assert.Equal((int)ErrorStatus.FailedToWriteToCSV, TestFiles.RunProgram("y\n", out output, TestFiles.NewSet(folder).Concat(new[] { csv }).ToArray()));
+        }
+
+        [Fact]
         public void OtherExtensionPrintsAnErrorAndExitsWithThree()
         {
             int exitCode = TestFiles.RunProgram("", out string output, "x.txt");
