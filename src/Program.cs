@@ -208,7 +208,8 @@ namespace Event_File_Reader_9_2
             do
             {
                 Console.WriteLine(questionForUser);
-                userInput = Console.ReadLine();
+                // The end of the input (null) counts as n, since no answer can follow it.
+                userInput = Console.ReadLine() ?? "n";
                 // Only an exact lowercase y or n ends the loop. Y, yes or an empty line asks
                 // again.
                 invalidUserInput = !userInput.Equals("y") && !userInput.Equals("n");
