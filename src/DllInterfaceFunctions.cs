@@ -41,16 +41,23 @@ namespace Event_File_Reader_9_2
         }
 
         /// <summary>
-        /// Starts the merge without awaiting it and always returns 0. The merge's own result is
-        /// never returned here. Callers poll IsCompleted, which is reset first so a previous run's
-        /// true is not read as this run's completion.
+        /// Starts the merge without awaiting it. A run that has already ended when the call
+        /// returns, such as one refused before the merge starts, gives its result here or throws
+        /// its exception; otherwise 0 is returned and the merge's own result is not returned here.
+        /// Callers poll IsCompleted, which is reset first so a previous run's true is not read as
+        /// this run's completion, and which turns true however the run ends.
         /// </summary>
         public static int CompressFiles(string[] fileNames, string writeToFile, int? cancelAfter = null, bool showUI = false)
         {
             IsCompleted = false;
 
             int errorCode = 0;
-            var _ = CompressFilesAsync(fileNames, writeToFile, cancelAfter, showUI);
+            var task = CompressFilesAsync(fileNames, writeToFile, cancelAfter, showUI);
+            task.ContinueWith(t => IsCompleted = true, TaskContinuationOptions.ExecuteSynchronously);
+            if (task.IsCompleted)
+            {
+                errorCode = task.GetAwaiter().GetResult();
+            }
 
             return errorCode;
         }

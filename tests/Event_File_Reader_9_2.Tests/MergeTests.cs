@@ -124,6 +124,12 @@ namespace Event_File_Reader_9_2.Tests
                 new FileCompressor(new[] { dataFiles[0], Path.Combine(folder, "NEUR0002.DF1") }, merged).ProcessFiles(null, CancellationToken.None));
             Assert.Equal((int)ErrorStatus.InputFileNotFound,
                 new FileCompressor(new[] { Path.Combine(folder, "NEUR0009.DF1") }, merged).ProcessFiles(null, CancellationToken.None));
+
+            // A merge that ends before it starts gives its error at once and counts as completed.
+            Assert.Equal((int)ErrorStatus.InvalidFileCollection, DllInterfaceFunctions.CompressFiles(new[] { Path.Combine(folder, "LOG.NLE") }, merged));
+            Assert.True(DllInterfaceFunctions.IsCompleted);
+            Assert.Throws<ArgumentOutOfRangeException>(() => DllInterfaceFunctions.CompressFiles(dataFiles, Path.Combine(folder, "N")));
+            Assert.True(DllInterfaceFunctions.IsCompleted);
         }
     }
 }
