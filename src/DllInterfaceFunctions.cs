@@ -68,6 +68,7 @@ namespace Event_File_Reader_9_2
         /// </summary>
         private static async Task<int> CompressFilesAsync(string[] fileNames, string writeToFile, int? cancelAfter, bool showUI = false)
         {
+            Source?.Dispose();
             Source = new CancellationTokenSource();
             Token = Source.Token;
             // cancelAfter is in seconds. A null or non-positive value sets no timeout, because the
