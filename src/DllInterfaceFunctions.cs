@@ -246,7 +246,9 @@ namespace Event_File_Reader_9_2
                 filesToRead = ((NewFileCollection)fc).FilesToRead;
             }
 
-            error = eventRecordSet.ExtractEvents(filesToRead, error, Token);
+            // Token belongs to the last merge or background load, and may be canceled long after
+            // it ended, so this load does not use it.
+            error = eventRecordSet.ExtractEvents(filesToRead, error, CancellationToken.None);
 
             if (error.ErrorStatus != ErrorStatus.Ok)
             {

@@ -56,6 +56,8 @@ namespace Event_File_Reader_9_2.Tests
                 Console.SetOut(console);
             }
 
+            // A cancel that comes after the merge has ended reaches none of the loads that follow.
+            DllInterfaceFunctions.Cancel();
             Assert.Equal(LoadedRecords(dataFiles), LoadedRecords(merged));
         }
 
