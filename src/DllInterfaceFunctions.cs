@@ -670,13 +670,13 @@ namespace Event_File_Reader_9_2
         /// <summary>
         /// Takes the first unsigned number in the text, so a sign is dropped: "-3 dB" gives 3. With
         /// no digits the match is empty, TryParse fails and the slot gets -123456789 as a marker.
-        /// TryParse uses the current culture.
+        /// The match has a period decimal, so TryParse uses the invariant culture.
         /// </summary>
         private static void ParseValue(int index, string val, ref float[] values)
         {
             var m = System.Text.RegularExpressions.Regex.Match(val, @"\d+(\.\d+)?");
             float number = 0;
-            var success = float.TryParse(m.ToString(), out number);
+            var success = float.TryParse(m.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number);
             if (success)
             {
                 values[index] = number;     // hard coded as string to float
@@ -690,7 +690,7 @@ namespace Event_File_Reader_9_2
         /// <summary>
         /// Unlike ParseValue, a sign is kept, for example "File Index = 1;" gives 1 and "-2.5"
         /// gives -2.5. With no number it returns 0, which cannot be told apart from a real 0.
-        /// Convert.ToSingle uses the current culture.
+        /// The match has a period decimal, so Convert.ToSingle uses the invariant culture.
         /// </summary>
         internal static float GetValueFromString(string val)
         {
@@ -699,7 +699,7 @@ namespace Event_File_Reader_9_2
 
             if (m.Success)
             {
-                value = Convert.ToSingle(m.Groups[1].Value);
+                value = Convert.ToSingle(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
             }
             return value;
         }

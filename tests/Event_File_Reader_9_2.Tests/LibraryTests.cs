@@ -98,6 +98,29 @@ namespace Event_File_Reader_9_2.Tests
         }
 
         [Fact]
+        public void DllFileValuesKeepTheirPeriodDecimalsUnderACommaCulture()
+        {
+            string folder = TestFiles.WriteSamples();
+            foreach (string[] files in new[] { new[] { Path.Combine(folder, "LOG.NLE") }, TestFiles.NewSet(folder) })
+            {
+                Assert.Equal(0, DllInterfaceFunctions.LoadFiles(files));
+                float[] values = new float[100];
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    DllInterfaceFunctions.GetFileEventValues(ref values);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+                // ADC Resolution = 0.195
+                Assert.Contains(0.195f, values);
+            }
+        }
+
+        [Fact]
         public void MatlabLoadsSetInBackgroundWithProgress()
         {
             string folder = TestFiles.WriteSamples();
@@ -125,5 +148,6 @@ namespace Event_File_Reader_9_2.Tests
             });
             Assert.Equal(new[] { 1, 2, 3 }, filesLoaded);
         }
+
     }
 }
