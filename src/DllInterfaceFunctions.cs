@@ -466,8 +466,8 @@ namespace Event_File_Reader_9_2
         {
             int errorCode = 0;
             int numbersOfEvents = 0;
-            // numbersOfEvents is Count - 1, so record Count - 1 is never visited by the scans
-            // below.
+            // numbersOfEvents is Count - 1, the index of the last record, which the scans below
+            // include.
             errorCode = GetNumberOfRecords(ref numbersOfEvents);
 
             EventRecordSet eventRecordSet = EventRecordSet.GetInstance;
@@ -476,7 +476,7 @@ namespace Event_File_Reader_9_2
                 int valuesIdx = 0;
 
                 // find the new file format index
-                for (int i = 0; i < numbersOfEvents; i++)
+                for (int i = 0; i <= numbersOfEvents; i++)
                 {
                     EventRecord row = eventRecordSet.EventRecords[i];
 
@@ -532,7 +532,7 @@ namespace Event_File_Reader_9_2
                 EventRecord row = eventRecordSet.EventRecords[0];
                 int j = 0;
                 // get the row that contains the file index
-                for (int i = 0; i < numbersOfEvents; i++)
+                for (int i = 0; i <= numbersOfEvents; i++)
                 {
                     row = eventRecordSet.EventRecords[i];
                     if (row.EventTypeLogRecord == LogRecordFormats.NewFileRecord)

@@ -334,7 +334,7 @@ namespace Event_File_Reader_9_2
             {
                 int j = 0;
                 string[] o;
-                for (int i = 0; i < numberOfRecords; i++)
+                for (int i = 0; i <= numberOfRecords; i++)
                 {
                     EventRecord eRecord = eventRecordSet.EventRecords[i];
                     // Takes only the first NewFileRecord, stored as code 1 with its value.
@@ -391,7 +391,7 @@ namespace Event_File_Reader_9_2
                 // from record 0 only when record 0 is a NewFileRecord itself.
                 EventRecord eRecord = eventRecordSet.EventRecords[0];
                 int k = 0;
-                for (int i = 0; i < numberOfRecords; i++)
+                for (int i = 0; i <= numberOfRecords; i++)
                 {
                     eRecord = eventRecordSet.EventRecords[i];
                     if (eRecord.EventTypeLogRecord == LogRecordFormats.NewFileRecord)
