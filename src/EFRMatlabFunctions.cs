@@ -159,11 +159,16 @@ namespace Event_File_Reader_9_2
             
             FileCompressor fc = new FileCompressor(fileNames, writeToFile);
             Task<int> fCompressorTask = Task.Run(() => fc.ProcessFiles(progress, Token));
-            await fCompressorTask;
-
-            // Runs after the await, possibly on the captured context. If ProcessFiles throws, this
-            // line is skipped and isTaskRunning stays true.
-            isTaskRunning = false;
+            try
+            {
+                await fCompressorTask;
+            }
+            finally
+            {
+                // Runs after the await, possibly on the captured context, also when ProcessFiles
+                // throws.
+                isTaskRunning = false;
+            }
 
             return fCompressorTask.Result;
         }
