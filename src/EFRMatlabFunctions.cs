@@ -134,6 +134,7 @@ namespace Event_File_Reader_9_2
 
             if (fType != FileType.NewFileFormat)
             {
+                isTaskRunning = false;
                 return 3;
             }
 
