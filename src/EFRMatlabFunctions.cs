@@ -175,8 +175,9 @@ namespace Event_File_Reader_9_2
         }
 
         /// <summary>
-        /// Returns 3 for an unknown extension, or a SetUpFileCollection error code. Otherwise it
-        /// returns Ok, even while a multi-file load is still running in the background.
+        /// Returns 3 for an unknown extension, a SetUpFileCollection error code, or the status of
+        /// reading an old-format or single new-format file. A multi-file load returns Ok while it
+        /// is still running in the background.
         /// </summary>
         public int LoadFiles(string[] fileNames)                              
         {
@@ -213,6 +214,7 @@ namespace Event_File_Reader_9_2
                 // Old-format files are read and left unsorted; only new-format files go through
                 // SortEventsByTime.
                 eventRecordSet.ExtractEvents(fileCollection.EventLogFiles.ToList(), error);
+                return (int)error.ErrorStatus;
             }
             else if (fileCollection is NewFileCollection)
             {
@@ -236,6 +238,7 @@ namespace Event_File_Reader_9_2
 
                     ErrorCodeClass er = eventRecordSet.ExtractEvents(((NewFileCollection)fileCollection).FilesToRead, error);
                     eventRecordSet.SortEventsByTime(fileCollection);
+                    return (int)er.ErrorStatus;
                 }
             }
 
