@@ -200,12 +200,14 @@ namespace Event_File_Reader_9_2
             }
             else
             {
+                isTaskRunning = false;
                 return 3;
             }
 
             error.ErrorStatus = (ErrorStatus)fileCollection.SetUpFileCollection(fileNames, ProgramRunType.Dll);
             if (error.ErrorStatus != ErrorStatus.Ok)
             {
+                isTaskRunning = false;
                 return (int)error.ErrorStatus;
             }
 
@@ -214,6 +216,7 @@ namespace Event_File_Reader_9_2
                 // Old-format files are read and left unsorted; only new-format files go through
                 // SortEventsByTime.
                 eventRecordSet.ExtractEvents(fileCollection.EventLogFiles.ToList(), error);
+                isTaskRunning = false;
                 return (int)error.ErrorStatus;
             }
             else if (fileCollection is NewFileCollection)
@@ -238,6 +241,7 @@ namespace Event_File_Reader_9_2
 
                     ErrorCodeClass er = eventRecordSet.ExtractEvents(((NewFileCollection)fileCollection).FilesToRead, error);
                     eventRecordSet.SortEventsByTime(fileCollection);
+                    isTaskRunning = false;
                     return (int)er.ErrorStatus;
                 }
             }
@@ -251,7 +255,16 @@ namespace Event_File_Reader_9_2
             Token = Source.Token;
             // The token is passed in, but DoBackgroundEventWork reads the Token field instead. A
             // later CompressFiles call that replaces the field would change which token it sees.
-            ErrorCodeClass er = await Task.Run(() => DoBackgroundEventWork(Source, Token, error, fc, progress));
+            ErrorCodeClass er;
+            try
+            {
+                er = await Task.Run(() => DoBackgroundEventWork(Source, Token, error, fc, progress));
+            }
+            finally
+            {
+                // Also when the work throws, so that isTaskRunning shows the load has ended.
+                isTaskRunning = false;
+            }
 
             return (int)er.ErrorStatus;
 
