@@ -232,8 +232,9 @@ namespace Event_File_Reader_9_2
                         WriteFileLoaded?.Invoke(this, new FileLoadedEventArgs(FileIndex));
                     });
 
-                    // Not awaited; the result and any error code from the background task are
-                    // dropped.
+                    // Not awaited; the background task's error code is not returned. A failed or
+                    // canceled load is not sorted, so IsTaskFinished stays 0 once isTaskRunning
+                    // turns false.
                     ExtractEventsAsync(fileCollection, error, progress);
                 }
                 else
@@ -273,8 +274,12 @@ namespace Event_File_Reader_9_2
         {
             ErrorCodeClass er = eventRecordSet.ExtractEvents(((NewFileCollection)fc).FilesToRead, error, Token, progress);
             // Sorting runs after extraction finishes, on the same worker thread, so records can
-            // only be read once both are done.
-            eventRecordSet.SortEventsByTime(fc);
+            // only be read once both are done. A failed extraction left the earlier records in
+            // place, which are not sorted or reported finished as if they were this set.
+            if (er.ErrorStatus == ErrorStatus.Ok)
+            {
+                eventRecordSet.SortEventsByTime(fc);
+            }
             return er;
         }
 

@@ -149,5 +149,33 @@ namespace Event_File_Reader_9_2.Tests
             Assert.Equal(new[] { 1, 2, 3 }, filesLoaded);
         }
 
+        [Fact]
+        public void MatlabCanceledLoadIsNotReportedAsFinished()
+        {
+            string folder = TestFiles.WriteSamples();
+            Assert.Equal(0, DllInterfaceFunctions.LoadFiles(new[] { Path.Combine(folder, "LOG.NLE") }));
+            TestFiles.RunOnUiThread(() =>
+            {
+                using (var matlab = new EFRMatlabFunctions())
+                {
+                    // Raised on the loading thread after each file, so the load stops after the first.
+                    EventHandler<FileLoadedEventArgs> cancel = (sender, e) => matlab.Cancel();
+                    EventRecordSet.GetInstance.FileLoaded += cancel;
+                    try
+                    {
+                        matlab.Initialize();
+                        Assert.Equal(0, matlab.LoadFiles(TestFiles.NewSet(folder)));
+                        TestFiles.PumpUntil(() => !matlab.isTaskRunning);
+                    }
+                    finally
+                    {
+                        EventRecordSet.GetInstance.FileLoaded -= cancel;
+                    }
+                    Assert.Equal(0, matlab.IsTaskFinished());
+                    Assert.Equal(17, matlab.GetNumberOfRecords());
+                }
+                return Task.CompletedTask;
+            });
+        }
     }
 }
