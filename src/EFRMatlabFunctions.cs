@@ -216,6 +216,9 @@ namespace Event_File_Reader_9_2
                 // Old-format files are read and left unsorted; only new-format files go through
                 // SortEventsByTime.
                 eventRecordSet.ExtractEvents(fileCollection.EventLogFiles.ToList(), error);
+                // SortEventsByTime sets the finished flag for new-format files; this one is set
+                // here so that a poll of IsTaskFinished ends.
+                eventRecordSet.isFinishedProcessing = true;
                 isTaskRunning = false;
                 return (int)error.ErrorStatus;
             }

@@ -143,6 +143,11 @@ namespace Event_File_Reader_9_2.Tests
                     Assert.Throws<ArgumentOutOfRangeException>(() => matlab.GetIndexedRecord(22));
                     Assert.Throws<Exception>(() => matlab.ModifyDecimalDelimiter(7));
                     Assert.Equal(3, matlab.LoadFiles(new[] { Path.Combine(folder, "x.txt") }));
+
+                    // An old-format log loads at once, and a poll then finds it finished.
+                    matlab.Initialize();
+                    Assert.Equal(0, matlab.LoadFiles(new[] { Path.Combine(folder, "LOG.NLE") }));
+                    Assert.Equal(1, matlab.IsTaskFinished());
                 }
                 return Task.CompletedTask;
             });
