@@ -41,16 +41,23 @@ namespace Event_File_Reader_9_2
         }
 
         /// <summary>
-        /// Starts the merge without awaiting it and always returns 0. The merge's own result is
-        /// never returned here. Callers poll IsCompleted, which is reset first so a previous run's
-        /// true is not read as this run's completion.
+        /// Starts the merge without awaiting it. A run that has already ended when the call
+        /// returns, such as one refused before the merge starts, gives its result here or throws
+        /// its exception; otherwise 0 is returned and the merge's own result is not returned here.
+        /// Callers poll IsCompleted, which is reset first so a previous run's true is not read as
+        /// this run's completion, and which turns true however the run ends.
         /// </summary>
         public static int CompressFiles(string[] fileNames, string writeToFile, int? cancelAfter = null, bool showUI = false)
         {
             IsCompleted = false;
 
             int errorCode = 0;
-            var _ = CompressFilesAsync(fileNames, writeToFile, cancelAfter, showUI);
+            var task = CompressFilesAsync(fileNames, writeToFile, cancelAfter, showUI);
+            task.ContinueWith(t => IsCompleted = true, TaskContinuationOptions.ExecuteSynchronously);
+            if (task.IsCompleted)
+            {
+                errorCode = task.GetAwaiter().GetResult();
+            }
 
             return errorCode;
         }
@@ -61,6 +68,7 @@ namespace Event_File_Reader_9_2
         /// </summary>
         private static async Task<int> CompressFilesAsync(string[] fileNames, string writeToFile, int? cancelAfter, bool showUI = false)
         {
+            Source?.Dispose();
             Source = new CancellationTokenSource();
             Token = Source.Token;
             // cancelAfter is in seconds. A null or non-positive value sets no timeout, because the
@@ -238,7 +246,9 @@ namespace Event_File_Reader_9_2
                 filesToRead = ((NewFileCollection)fc).FilesToRead;
             }
 
-            error = eventRecordSet.ExtractEvents(filesToRead, error, Token);
+            // Token belongs to the last merge or background load, and may be canceled long after
+            // it ended, so this load does not use it.
+            error = eventRecordSet.ExtractEvents(filesToRead, error, CancellationToken.None);
 
             if (error.ErrorStatus != ErrorStatus.Ok)
             {
@@ -456,8 +466,8 @@ namespace Event_File_Reader_9_2
         {
             int errorCode = 0;
             int numbersOfEvents = 0;
-            // numbersOfEvents is Count - 1, so record Count - 1 is never visited by the scans
-            // below.
+            // numbersOfEvents is Count - 1, the index of the last record, which the scans below
+            // include.
             errorCode = GetNumberOfRecords(ref numbersOfEvents);
 
             EventRecordSet eventRecordSet = EventRecordSet.GetInstance;
@@ -466,7 +476,7 @@ namespace Event_File_Reader_9_2
                 int valuesIdx = 0;
 
                 // find the new file format index
-                for (int i = 0; i < numbersOfEvents; i++)
+                for (int i = 0; i <= numbersOfEvents; i++)
                 {
                     EventRecord row = eventRecordSet.EventRecords[i];
 
@@ -522,7 +532,7 @@ namespace Event_File_Reader_9_2
                 EventRecord row = eventRecordSet.EventRecords[0];
                 int j = 0;
                 // get the row that contains the file index
-                for (int i = 0; i < numbersOfEvents; i++)
+                for (int i = 0; i <= numbersOfEvents; i++)
                 {
                     row = eventRecordSet.EventRecords[i];
                     if (row.EventTypeLogRecord == LogRecordFormats.NewFileRecord)
@@ -660,13 +670,13 @@ namespace Event_File_Reader_9_2
         /// <summary>
         /// Takes the first unsigned number in the text, so a sign is dropped: "-3 dB" gives 3. With
         /// no digits the match is empty, TryParse fails and the slot gets -123456789 as a marker.
-        /// TryParse uses the current culture.
+        /// The match has a period decimal, so TryParse uses the invariant culture.
         /// </summary>
         private static void ParseValue(int index, string val, ref float[] values)
         {
             var m = System.Text.RegularExpressions.Regex.Match(val, @"\d+(\.\d+)?");
             float number = 0;
-            var success = float.TryParse(m.ToString(), out number);
+            var success = float.TryParse(m.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number);
             if (success)
             {
                 values[index] = number;     // hard coded as string to float
@@ -680,7 +690,7 @@ namespace Event_File_Reader_9_2
         /// <summary>
         /// Unlike ParseValue, a sign is kept, for example "File Index = 1;" gives 1 and "-2.5"
         /// gives -2.5. With no number it returns 0, which cannot be told apart from a real 0.
-        /// Convert.ToSingle uses the current culture.
+        /// The match has a period decimal, so Convert.ToSingle uses the invariant culture.
         /// </summary>
         internal static float GetValueFromString(string val)
         {
@@ -689,7 +699,7 @@ namespace Event_File_Reader_9_2
 
             if (m.Success)
             {
-                value = Convert.ToSingle(m.Groups[1].Value);
+                value = Convert.ToSingle(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
             }
             return value;
         }

@@ -134,6 +134,7 @@ namespace Event_File_Reader_9_2
 
             if (fType != FileType.NewFileFormat)
             {
+                isTaskRunning = false;
                 return 3;
             }
 
@@ -159,18 +160,24 @@ namespace Event_File_Reader_9_2
             
             FileCompressor fc = new FileCompressor(fileNames, writeToFile);
             Task<int> fCompressorTask = Task.Run(() => fc.ProcessFiles(progress, Token));
-            await fCompressorTask;
-
-            // Runs after the await, possibly on the captured context. If ProcessFiles throws, this
-            // line is skipped and isTaskRunning stays true.
-            isTaskRunning = false;
+            try
+            {
+                await fCompressorTask;
+            }
+            finally
+            {
+                // Runs after the await, possibly on the captured context, also when ProcessFiles
+                // throws.
+                isTaskRunning = false;
+            }
 
             return fCompressorTask.Result;
         }
 
         /// <summary>
-        /// Returns 3 for an unknown extension, or a SetUpFileCollection error code. Otherwise it
-        /// returns Ok, even while a multi-file load is still running in the background.
+        /// Returns 3 for an unknown extension, a SetUpFileCollection error code, or the status of
+        /// reading an old-format or single new-format file. A multi-file load returns Ok while it
+        /// is still running in the background.
         /// </summary>
         public int LoadFiles(string[] fileNames)                              
         {
@@ -193,12 +200,14 @@ namespace Event_File_Reader_9_2
             }
             else
             {
+                isTaskRunning = false;
                 return 3;
             }
 
             error.ErrorStatus = (ErrorStatus)fileCollection.SetUpFileCollection(fileNames, ProgramRunType.Dll);
             if (error.ErrorStatus != ErrorStatus.Ok)
             {
+                isTaskRunning = false;
                 return (int)error.ErrorStatus;
             }
 
@@ -207,6 +216,11 @@ namespace Event_File_Reader_9_2
                 // Old-format files are read and left unsorted; only new-format files go through
                 // SortEventsByTime.
                 eventRecordSet.ExtractEvents(fileCollection.EventLogFiles.ToList(), error);
+                // SortEventsByTime sets the finished flag for new-format files; this one is set
+                // here so that a poll of IsTaskFinished ends.
+                eventRecordSet.isFinishedProcessing = true;
+                isTaskRunning = false;
+                return (int)error.ErrorStatus;
             }
             else if (fileCollection is NewFileCollection)
             {
@@ -221,8 +235,9 @@ namespace Event_File_Reader_9_2
                         WriteFileLoaded?.Invoke(this, new FileLoadedEventArgs(FileIndex));
                     });
 
-                    // Not awaited; the result and any error code from the background task are
-                    // dropped.
+                    // Not awaited; the background task's error code is not returned. A failed or
+                    // canceled load is not sorted, so IsTaskFinished stays 0 once isTaskRunning
+                    // turns false.
                     ExtractEventsAsync(fileCollection, error, progress);
                 }
                 else
@@ -230,6 +245,8 @@ namespace Event_File_Reader_9_2
 
                     ErrorCodeClass er = eventRecordSet.ExtractEvents(((NewFileCollection)fileCollection).FilesToRead, error);
                     eventRecordSet.SortEventsByTime(fileCollection);
+                    isTaskRunning = false;
+                    return (int)er.ErrorStatus;
                 }
             }
 
@@ -242,7 +259,16 @@ namespace Event_File_Reader_9_2
             Token = Source.Token;
             // The token is passed in, but DoBackgroundEventWork reads the Token field instead. A
             // later CompressFiles call that replaces the field would change which token it sees.
-            ErrorCodeClass er = await Task.Run(() => DoBackgroundEventWork(Source, Token, error, fc, progress));
+            ErrorCodeClass er;
+            try
+            {
+                er = await Task.Run(() => DoBackgroundEventWork(Source, Token, error, fc, progress));
+            }
+            finally
+            {
+                // Also when the work throws, so that isTaskRunning shows the load has ended.
+                isTaskRunning = false;
+            }
 
             return (int)er.ErrorStatus;
 
@@ -251,8 +277,12 @@ namespace Event_File_Reader_9_2
         {
             ErrorCodeClass er = eventRecordSet.ExtractEvents(((NewFileCollection)fc).FilesToRead, error, Token, progress);
             // Sorting runs after extraction finishes, on the same worker thread, so records can
-            // only be read once both are done.
-            eventRecordSet.SortEventsByTime(fc);
+            // only be read once both are done. A failed extraction left the earlier records in
+            // place, which are not sorted or reported finished as if they were this set.
+            if (er.ErrorStatus == ErrorStatus.Ok)
+            {
+                eventRecordSet.SortEventsByTime(fc);
+            }
             return er;
         }
 
@@ -334,7 +364,7 @@ namespace Event_File_Reader_9_2
             {
                 int j = 0;
                 string[] o;
-                for (int i = 0; i < numberOfRecords; i++)
+                for (int i = 0; i <= numberOfRecords; i++)
                 {
                     EventRecord eRecord = eventRecordSet.EventRecords[i];
                     // Takes only the first NewFileRecord, stored as code 1 with its value.
@@ -391,7 +421,7 @@ namespace Event_File_Reader_9_2
                 // from record 0 only when record 0 is a NewFileRecord itself.
                 EventRecord eRecord = eventRecordSet.EventRecords[0];
                 int k = 0;
-                for (int i = 0; i < numberOfRecords; i++)
+                for (int i = 0; i <= numberOfRecords; i++)
                 {
                     eRecord = eventRecordSet.EventRecords[i];
                     if (eRecord.EventTypeLogRecord == LogRecordFormats.NewFileRecord)

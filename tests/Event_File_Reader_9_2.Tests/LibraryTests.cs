@@ -98,6 +98,29 @@ namespace Event_File_Reader_9_2.Tests
         }
 
         [Fact]
+        public void DllFileValuesKeepTheirPeriodDecimalsUnderACommaCulture()
+        {
+            string folder = TestFiles.WriteSamples();
+            foreach (string[] files in new[] { new[] { Path.Combine(folder, "LOG.NLE") }, TestFiles.NewSet(folder) })
+            {
+                Assert.Equal(0, DllInterfaceFunctions.LoadFiles(files));
+                float[] values = new float[100];
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    DllInterfaceFunctions.GetFileEventValues(ref values);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+                // ADC Resolution = 0.195
+                Assert.Contains(0.195f, values);
+            }
+        }
+
+        [Fact]
         public void MatlabLoadsSetInBackgroundWithProgress()
         {
             string folder = TestFiles.WriteSamples();
@@ -120,10 +143,44 @@ namespace Event_File_Reader_9_2.Tests
                     Assert.Throws<ArgumentOutOfRangeException>(() => matlab.GetIndexedRecord(22));
                     Assert.Throws<Exception>(() => matlab.ModifyDecimalDelimiter(7));
                     Assert.Equal(3, matlab.LoadFiles(new[] { Path.Combine(folder, "x.txt") }));
+
+                    // An old-format log loads at once, and a poll then finds it finished.
+                    matlab.Initialize();
+                    Assert.Equal(0, matlab.LoadFiles(new[] { Path.Combine(folder, "LOG.NLE") }));
+                    Assert.Equal(1, matlab.IsTaskFinished());
                 }
                 return Task.CompletedTask;
             });
             Assert.Equal(new[] { 1, 2, 3 }, filesLoaded);
+        }
+
+        [Fact]
+        public void MatlabCanceledLoadIsNotReportedAsFinished()
+        {
+            string folder = TestFiles.WriteSamples();
+            Assert.Equal(0, DllInterfaceFunctions.LoadFiles(new[] { Path.Combine(folder, "LOG.NLE") }));
+            TestFiles.RunOnUiThread(() =>
+            {
+                using (var matlab = new EFRMatlabFunctions())
+                {
+                    // Raised on the loading thread after each file, so the load stops after the first.
+                    EventHandler<FileLoadedEventArgs> cancel = (sender, e) => matlab.Cancel();
+                    EventRecordSet.GetInstance.FileLoaded += cancel;
+                    try
+                    {
+                        matlab.Initialize();
+                        Assert.Equal(0, matlab.LoadFiles(TestFiles.NewSet(folder)));
+                        TestFiles.PumpUntil(() => !matlab.isTaskRunning);
+                    }
+                    finally
+                    {
+                        EventRecordSet.GetInstance.FileLoaded -= cancel;
+                    }
+                    Assert.Equal(0, matlab.IsTaskFinished());
+                    Assert.Equal(17, matlab.GetNumberOfRecords());
+                }
+                return Task.CompletedTask;
+            });
         }
     }
 }
