@@ -92,10 +92,10 @@ namespace Event_File_Reader_9_2.Tests
                 using (Form1 form = OpenWindow(Path.Combine(folder, "Settings.ini"), null, messages))
                 {
                     Task load = form.LoadFilesAsync(TestFiles.NewSet(folder));
-                    TestFiles.PumpUntil(() => load.IsCompleted || Application.OpenForms.OfType<ProgressForm>().Any());
-                    bool progressShown = Application.OpenForms.OfType<ProgressForm>().Any();
+                    // The progress window is shown, owned by the main window, before the first
+                    // await. Mono lists it in Application.OpenForms only once messages are pumped.
+                    Assert.Contains(form.OwnedForms, x => x is ProgressForm);
                     await load;
-                    Assert.True(progressShown);
                     Assert.Empty(Application.OpenForms.OfType<ProgressForm>());
                     Assert.Equal(22, form.dgv_Events.Rows.Count);
 

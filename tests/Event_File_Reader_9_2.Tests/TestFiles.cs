@@ -107,12 +107,19 @@ namespace Event_File_Reader_9_2.Tests
             done.Task.GetAwaiter().GetResult();
         }
 
+        /// <summary>
+        /// Waits for condition, pumping messages only on the message-loop thread: Mono's X11
+        /// driver can crash when a second thread pumps at the same time.
+        /// </summary>
         internal static void PumpUntil(Func<bool> condition)
         {
             DateTime end = DateTime.Now.AddSeconds(60);
             while (!condition() && DateTime.Now < end)
             {
-                Application.DoEvents();
+                if (SynchronizationContext.Current is WindowsFormsSynchronizationContext)
+                {
+                    Application.DoEvents();
+                }
                 Thread.Sleep(5);
             }
             Assert.True(condition(), "timed out");
