@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
@@ -90,12 +91,16 @@ namespace Event_File_Reader_9_2.Tests
             TestFiles.RunOnUiThread(async () =>
             {
                 using (Form1 form = OpenWindow(Path.Combine(folder, "Settings.ini"), null, messages))
+                using (var seen = new ManualResetEventSlim())
                 {
+                    // The load waits after its first file until the progress window has been seen.
+                    EventHandler<FileLoadedEventArgs> hold = (sender, e) => seen.Wait(TimeSpan.FromSeconds(60));
+                    EventRecordSet.GetInstance.FileLoaded += hold;
                     Task load = form.LoadFilesAsync(TestFiles.NewSet(folder));
-                    // The progress window is shown, owned by the main window, before the first
-                    // await. Mono lists it in Application.OpenForms only once messages are pumped.
-                    Assert.Contains(form.OwnedForms, x => x is ProgressForm);
+                    TestFiles.PumpUntil(() => Application.OpenForms.OfType<ProgressForm>().Any());
+                    seen.Set();
                     await load;
+                    EventRecordSet.GetInstance.FileLoaded -= hold;
                     Assert.Empty(Application.OpenForms.OfType<ProgressForm>());
                     Assert.Equal(22, form.dgv_Events.Rows.Count);
 
