@@ -68,19 +68,36 @@ namespace Event_File_Reader_9_2.Tests
         private static readonly Lazy<SynchronizationContext> uiContext = new Lazy<SynchronizationContext>(() =>
         {
             SynchronizationContext context = null;
+            Exception failure = null;
             using (var ready = new ManualResetEventSlim())
             {
                 var thread = new Thread(() =>
                 {
-                    context = new WindowsFormsSynchronizationContext();
-                    SynchronizationContext.SetSynchronizationContext(context);
+                    // A thread that fails to start its loop says why, instead of leaving the
+                    // tests waiting.
+                    try
+                    {
+                        context = new WindowsFormsSynchronizationContext();
+                        SynchronizationContext.SetSynchronizationContext(context);
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
                     ready.Set();
-                    Application.Run();
+                    if (failure == null)
+                    {
+                        Application.Run();
+                    }
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.IsBackground = true;
                 thread.Start();
                 ready.Wait();
+            }
+            if (failure != null)
+            {
+                throw new InvalidOperationException("The message-loop thread did not start.", failure);
             }
             return context;
         });
