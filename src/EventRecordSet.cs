@@ -1091,12 +1091,12 @@ namespace Event_File_Reader_9_2
         private void SetFileIndices (List<EventRecord> eventRecords)
         {
             var fileStartTimes = GetFileStartTimes(eventRecords);
-            var recordings = GetRecordings(eventRecords);
             // Without a file start there is no file to assign, and every row keeps its index.
             if (fileStartTimes.Length == 0)
             {
                 return;
             }
+            var recordings = GetRecordings(eventRecords);
 
             const int defaultFileIndex = 99999;
 
