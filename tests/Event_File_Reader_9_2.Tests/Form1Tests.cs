@@ -96,11 +96,17 @@ namespace Event_File_Reader_9_2.Tests
                     // The load waits after its first file until the progress window has been seen.
                     EventHandler<FileLoadedEventArgs> hold = (sender, e) => seen.Wait(TimeSpan.FromSeconds(60));
                     EventRecordSet.GetInstance.FileLoaded += hold;
-                    Task load = form.LoadFilesAsync(TestFiles.NewSet(folder));
-                    TestFiles.PumpUntil(() => Application.OpenForms.OfType<ProgressForm>().Any());
-                    seen.Set();
-                    await load;
-                    EventRecordSet.GetInstance.FileLoaded -= hold;
+                    try
+                    {
+                        Task load = form.LoadFilesAsync(TestFiles.NewSet(folder));
+                        TestFiles.PumpUntil(() => Application.OpenForms.OfType<ProgressForm>().Any());
+                        seen.Set();
+                        await load;
+                    }
+                    finally
+                    {
+                        EventRecordSet.GetInstance.FileLoaded -= hold;
+                    }
                     Assert.Empty(Application.OpenForms.OfType<ProgressForm>());
                     Assert.Equal(22, form.dgv_Events.Rows.Count);
 
