@@ -88,14 +88,14 @@ namespace Event_File_Reader_9_2
                             // = 800 us. Any change to NumberOfChannels between reading parameters
                             // and displaying them changes this result.
                             if (NumberOfChannels <= 16)
-                                return Convert.ToString(value / 1000000.0 * NumberOfChannels);   //convert ADC period to us
+                                return Convert.ToString((double)value / PicoToMicro * NumberOfChannels);   //convert ADC period to us
                             else
                             {
                                 // Above 16 channels a fixed factor of 1000/60*2 (about 33.33)
                                 // replaces the channel count, so 50000000 gives 50 * 33.33 = about
                                 // 1666.7 us whatever the real count is.
                                 double EffectiveTime = 1000.0 / 60 * 2;
-                                return Convert.ToString(value / 1000000.0 * EffectiveTime);   //convert ADC period to us
+                                return Convert.ToString((double)value / PicoToMicro * EffectiveTime);   //convert ADC period to us
                             }
                         case DStreamZone.AdcResolution: return Convert.ToString((decimal)value / NanoToMicro);  //convert ADC resolution to uV
 
@@ -377,9 +377,9 @@ namespace Event_File_Reader_9_2
         {
             string displayString;
             // This parameter is replaced by a fixed text. The value is ignored.
-            if (zone == 0 && index == 4)
+            if (zone == (char)ParamZones.System && index == (char)SystemZone.StoredTime)
                 displayString = "Clocks synchronized" + delimiter;
-            else if (zone == 2 && index == 43)
+            else if (zone == (char)ParamZones.DataStreamer && index == (char)DStreamZone.AudioSource)
             {
                 string description;
                 switch (value)
@@ -393,7 +393,7 @@ namespace Event_File_Reader_9_2
                 }
                 displayString = "Audio source" + " = " + description;
             }
-            else if (zone == 2 && index == 27 && HwVersion == 9)
+            else if (zone == (char)ParamZones.DataStreamer && index == (char)DStreamZone.HeadstageType && HwVersion == 9)
                 return "";
             else
             {
@@ -403,17 +403,17 @@ namespace Event_File_Reader_9_2
                 displayString = GetParamName(zone, index) + " = " + GetReadableValue(zone, index, value, channelList) + GetParamUnit(zone, index) + delimiter;
                 // The hide checks run after the full string is built. An empty string here means
                 // "omit this line" to the caller, so the delimiter is dropped with it.
-                if (zone == 14 && index == 3) // red led pulse parameters, only display if they are enabled
+                if (zone == (char)ParamZones.Led && index == (char)LEDZone.Status) // red led pulse parameters, only display if they are enabled
                 {
                     if (value == 0)
                         displayString = "";
                 }
-                else if (zone == 15 && index == 1) //only display if radio is pulsed
+                else if (zone == (char)ParamZones.Radio && index == (char)RFZONE.RssiMonitorOn) //only display if radio is pulsed
                 {
                     if (value == 0)
                         displayString = "";
                 }
-                else if (zone == 2 && index == 58) //only display if streaming is enabled
+                else if (zone == (char)ParamZones.DataStreamer && index == (char)DStreamZone.MultipleMagnetometerIsLogging) //only display if streaming is enabled
                 {
                     if (value == 0)
                         displayString = "";
