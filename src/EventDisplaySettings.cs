@@ -146,12 +146,12 @@ namespace Event_File_Reader_9_2
 
             // Warning time difference
             string warningTimeDiffString = iniFile.Read("WarningTimeDifferenceMs", adminString);
-            bool success = int.TryParse(warningTimeDiffString, out int num);
+            bool success = int.TryParse(warningTimeDiffString, out int warningTimeDifferenceMs);
             if (!success)
             {
                 return false;
             }
-            WarningTimeDifferenceMs = num;
+            WarningTimeDifferenceMs = warningTimeDifferenceMs;
 
             return true;
 
@@ -310,17 +310,14 @@ namespace Event_File_Reader_9_2
                         // throw IndexOutOfRangeException.
                         pinNumber = Math.Min(pinNumber, maxNumberOfPins - 1);
 
-                        RiseFallStatus riseFallStatus = RiseFallStatus.None;
                         if (details[i].Contains("rising"))
                         {
 
-                            riseFallStatus = RiseFallStatus.Rise;
-
                             if (RiseFallPinStatus[pinNumber] == RiseFallStatus.Both || RiseFallPinStatus[pinNumber] == RiseFallStatus.Rise)
                             {
-                                // "____" is the placeholder for the pin name in the record text.
+                                // placeHolderName is the placeholder for the pin name in the record text.
                                 // It is replaced with the user's name for that pin.
-                                string newEventName = details[i].Replace("____", PinNames[pinNumber]);
+                                string newEventName = details[i].Replace(FileParser.placeHolderName, PinNames[pinNumber]);
                                 processedDetailsList.Add(newEventName);
                             }
 
@@ -328,11 +325,9 @@ namespace Event_File_Reader_9_2
                         else if (details[i].Contains("falling"))
                         {
 
-                            riseFallStatus = RiseFallStatus.Fall;
-
                             if (RiseFallPinStatus[pinNumber] == RiseFallStatus.Both || RiseFallPinStatus[pinNumber] == RiseFallStatus.Fall)
                             {
-                                string newEventName = details[i].Replace("____", PinNames[pinNumber]);
+                                string newEventName = details[i].Replace(FileParser.placeHolderName, PinNames[pinNumber]);
                                 processedDetailsList.Add(newEventName);
                             }
                         }
@@ -355,10 +350,8 @@ namespace Event_File_Reader_9_2
                 pinNumber--;
                 pinNumber = Math.Min(pinNumber, maxNumberOfPins - 1);
 
-                EdgeTypes riseFallStatus = EdgeTypes.FallingEdge;
                 if (thisRecord.Details.Contains("rising"))
                 {
-                    riseFallStatus = EdgeTypes.RisingEdge;
                     if (RiseFallPinStatus[pinNumber] == RiseFallStatus.Both || RiseFallPinStatus[pinNumber] == RiseFallStatus.Rise)
                     {
                         processedDetailsList.Add(thisRecord.Details);
@@ -367,7 +360,6 @@ namespace Event_File_Reader_9_2
                 }
                 else if (thisRecord.Details.Contains("falling"))
                 {
-                    riseFallStatus = EdgeTypes.FallingEdge;
                     if (RiseFallPinStatus[pinNumber] == RiseFallStatus.Both || RiseFallPinStatus[pinNumber] == RiseFallStatus.Fall)
                     {
                         processedDetailsList.Add(thisRecord.Details);
