@@ -104,7 +104,7 @@ namespace Event_File_Reader_9_2
             bool displayRecord = eventDisplaySettings.RetrieveStatusFromRecordType(eventRecord.EventTypeLogRecord);
 
             // check information log in further details
-            if (eventRecord.EventType.Equals("Information"))
+            if (eventRecord.EventType.Equals(EventDisplaySettings.InfoString))
             {
                 if (eventDisplaySettings.InformationRecord)
                 {

@@ -98,7 +98,7 @@ namespace Event_File_Reader_9_2
         private static int ProcessFiles(FileCollection fileCollection)
         {
             var errorCodeClass = new ErrorCodeClass();
-            string settingsFile = Path.Combine(Application.StartupPath.ToString(), settingsFileName);
+            string settingsFile = Path.Combine(Application.StartupPath, settingsFileName);
             EventRecordSet eventRecordSet = EventRecordSet.GetInstance;
 
             if (fileCollection is OldFileCollection)
