@@ -56,7 +56,6 @@ namespace Event_File_Reader_9_2
 
         #region Initialization Methods
 
-        static int counter = 0;
         private static readonly object padlock = new object();
 
         /// <summary>
@@ -174,7 +173,7 @@ namespace Event_File_Reader_9_2
                 // goes to Floor(previous + 1). For example, 7.2 becomes 8.
                 if (EventRecords[i].EventType.Equals("...Continued", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    eventNumber += (decimal)0.1;
+                    eventNumber += 0.1m;
                 }
                 else
                 {
@@ -193,24 +192,23 @@ namespace Event_File_Reader_9_2
         /// </summary>
         private void SortEvents()
         {
-            int fileIndex = 0;
             // This is the number of milliseconds in a day, the offset applied to times past
             // midnight. Two of them bound the last recording start, which has no next event, so
             // that its blocks past midnight still fall within it.
             int msPerDay = 86400000;
 
-            List<int> eventRecordingStartIndices = new List<int>();
-            List<int> fileIndices = new List<int>();
+            List<int> recordingStartTimes = new List<int>();
+            List<int> recordingStartIndices = new List<int>();
 
             List<int> nextEventTimestamps = new List<int>();
 
-            // Separate out the events EventRecords from the ancillary block data
-            List<EventRecord> eventEventRecords = new List<EventRecord>();
+            // Separate out the event-file records from the ancillary block data
+            List<EventRecord> eventFileRecords = new List<EventRecord>();
             // All event files are concatenated in list order. Each GetRange uses the half-open
             // range [start, end).
             for (int q = 0; q < EventFileStartIndices.Count(); q++)
             {
-                eventEventRecords.AddRange(EventRecords.GetRange(EventFileStartIndices[q], EventFileEndIndices[q] - EventFileStartIndices[q]));
+                eventFileRecords.AddRange(EventRecords.GetRange(EventFileStartIndices[q], EventFileEndIndices[q] - EventFileStartIndices[q]));
             }
 
             List<List<EventRecord>> DataEventRecords = new List<List<EventRecord>>();
@@ -222,19 +220,18 @@ namespace Event_File_Reader_9_2
 
             // Then we combine the event files
             // Find and store the "Started recording" events
-            for (int i = 0; i < eventEventRecords.Count; i++)
+            for (int i = 0; i < eventFileRecords.Count; i++)
             {
                 // Only the exact pair "Mode change" / "Started recording" marks an insertion
                 // point. For each such point the code stores its time, its position, and the time
                 // of the event after it.
-                if (eventEventRecords[i].Details.Equals("Started recording") && eventEventRecords[i].EventType.Equals("Mode change"))
+                if (eventFileRecords[i].Details.Equals("Started recording") && eventFileRecords[i].EventType.Equals("Mode change"))
                 {
-                    fileIndex++;
-                    eventRecordingStartIndices.Add((int)eventEventRecords[i].TimeMsFromMidnight);
-                    fileIndices.Add(i);
-                    if (i < eventEventRecords.Count - 1)
+                    recordingStartTimes.Add((int)eventFileRecords[i].TimeMsFromMidnight);
+                    recordingStartIndices.Add(i);
+                    if (i < eventFileRecords.Count - 1)
                     {
-                        nextEventTimestamps.Add((int)eventEventRecords[i + 1].TimeMsFromMidnight);
+                        nextEventTimestamps.Add((int)eventFileRecords[i + 1].TimeMsFromMidnight);
                     }
                     else
                     {
@@ -243,16 +240,15 @@ namespace Event_File_Reader_9_2
                 }
             }
 
-            // Compare timestamps in data eventEventRecords to find which list is within the same time period as the current event.
+            // Compare timestamps in the data blocks to find which list is within the same time period as the current event.
             List<List<int>> groupedByFileIndex = new List<List<int>>();
 
-            List<double> timesNotFound = new List<double>();
             int startListIndex = 0;
 
             // One group is built per recording start, in order. startListIndex moves past data
             // blocks already matched by time range, so later starts search only the remaining
             // blocks.
-            for (int startingTime = 0; startingTime < fileIndices.Count(); startingTime++)
+            for (int startIndex = 0; startIndex < recordingStartIndices.Count(); startIndex++)
             {
                 bool isInNewDay = false;
                 groupedByFileIndex.Add(new List<int>());
@@ -263,10 +259,9 @@ namespace Event_File_Reader_9_2
 
                     // A data block whose first time equals the recording start belongs to that
                     // start, and later starts search only the blocks after it.
-                    if (dataStartTime == eventRecordingStartIndices[startingTime])
+                    if (dataStartTime == recordingStartTimes[startIndex])
                     {
-                        groupedByFileIndex[startingTime].Add(listIndex);
-                        timesNotFound.Add(dataStartTime);
+                        groupedByFileIndex[startIndex].Add(listIndex);
                         startListIndex = listIndex + 1;
                     }
                     else
@@ -281,30 +276,30 @@ namespace Event_File_Reader_9_2
                                 isInNewDay = true;
                             }
                         }
-                            float relativeTimeStampOfRecordingSourceFile = dataStartTime; // Convert int to float
-                        float relativeTimeStampOfDataFile = nextEventTimestamps[startingTime]; // Convert int to float
+                        float blockStartTime = dataStartTime; // Convert int to float
+                        float nextEventTime = nextEventTimestamps[startIndex]; // Convert int to float
 
-                        if (isInNewDay && relativeTimeStampOfRecordingSourceFile < eventRecordingStartIndices[startingTime])
+                        if (isInNewDay && blockStartTime < recordingStartTimes[startIndex])
                         {
-                            relativeTimeStampOfRecordingSourceFile += msPerDay;
+                            blockStartTime += msPerDay;
                         }
                         // A next event earlier than the recording start lies past midnight.
-                        if (relativeTimeStampOfDataFile < eventRecordingStartIndices[startingTime])
+                        if (nextEventTime < recordingStartTimes[startIndex])
                         {
-                            relativeTimeStampOfDataFile += msPerDay;
+                            nextEventTime += msPerDay;
                         }
 
                         // The block belongs to this start when its first time is before the time
                         // of the event that follows the start.
-                        if (relativeTimeStampOfRecordingSourceFile < relativeTimeStampOfDataFile)
+                        if (blockStartTime < nextEventTime)
                         {
-                            groupedByFileIndex[startingTime].Add(listIndex);
+                            groupedByFileIndex[startIndex].Add(listIndex);
                             startListIndex = listIndex + 1;
                         }
                     }
                 }
             }
-            List<EventRecord> allEventEventRecords = new List<EventRecord>();
+            List<EventRecord> mergedRecords = new List<EventRecord>();
 
             for (int i = 0; i < DataEventRecords.Count; i++)
             {
@@ -327,45 +322,45 @@ namespace Event_File_Reader_9_2
             // Each pass copies the event records up to and including the i-th recording start,
             // then the data blocks grouped for that start. This places the data right after the
             // start event.
-            for (int i = 0; i < fileIndices.Count; i++)
+            for (int i = 0; i < recordingStartIndices.Count; i++)
             {
-                allEventEventRecords.AddRange(DeepCopyEventRecords.CopyEventRecords(eventEventRecords.GetRange(
-                    lastDataBoundary, fileIndices[i] - lastDataBoundary + 1)));
+                mergedRecords.AddRange(DeepCopyEventRecords.CopyEventRecords(eventFileRecords.GetRange(
+                    lastDataBoundary, recordingStartIndices[i] - lastDataBoundary + 1)));
                 // Start where we finished last time.
-                lastDataBoundary = fileIndices[i] + 1;
+                lastDataBoundary = recordingStartIndices[i] + 1;
 
 
                 for (int j = 0; j < groupedByFileIndex[i].Count; j++)
                 {
                     int indexForGroupedRecords = groupedByFileIndex[i][j];
-                    allEventEventRecords.AddRange(DeepCopyEventRecords.CopyEventRecords(DataEventRecords[indexForGroupedRecords]));
+                    mergedRecords.AddRange(DeepCopyEventRecords.CopyEventRecords(DataEventRecords[indexForGroupedRecords]));
                 }
             }
-            // Copy the last chunk of event event Event Records.
-            if (lastDataBoundary < eventEventRecords.Count)
+            // Copy the last chunk of event-file records.
+            if (lastDataBoundary < eventFileRecords.Count)
             {
-                allEventEventRecords.AddRange(DeepCopyEventRecords.CopyEventRecords(eventEventRecords.GetRange(
-                    lastDataBoundary, eventEventRecords.Count - lastDataBoundary)));
+                mergedRecords.AddRange(DeepCopyEventRecords.CopyEventRecords(eventFileRecords.GetRange(
+                    lastDataBoundary, eventFileRecords.Count - lastDataBoundary)));
             }
 
             // Then re-number the Event Records
-            for (int i = 1; i < allEventEventRecords.Count; i++)
+            for (int i = 1; i < mergedRecords.Count; i++)
             {
-                if (allEventEventRecords[i].EventType.Equals("Continuation record"))
+                if (mergedRecords[i].EventType.Equals("Continuation record"))
                 {
-                    allEventEventRecords[i].EventType = "...Continued";
+                    mergedRecords[i].EventType = "...Continued";
                 }
-                if (allEventEventRecords[i].EventType.Equals("...Continued"))
+                if (mergedRecords[i].EventType.Equals("...Continued"))
                 {
-                    allEventEventRecords[i].EventNumber = allEventEventRecords[i - 1].EventNumber + (decimal)0.1;
+                    mergedRecords[i].EventNumber = mergedRecords[i - 1].EventNumber + 0.1m;
                 }
                 else
                 {
-                    allEventEventRecords[i].EventNumber = Math.Floor(allEventEventRecords[i - 1].EventNumber + 1);
+                    mergedRecords[i].EventNumber = Math.Floor(mergedRecords[i - 1].EventNumber + 1);
                 }
             }
 
-            this.EventRecords = allEventEventRecords;
+            this.EventRecords = mergedRecords;
         }
 
         private int FindStopRecording(int startRecordingIndex, List<int> stopRecordingIndex)
@@ -471,18 +466,18 @@ namespace Event_File_Reader_9_2
                             int detailsIndex = semicolons[Math.Min(semicolonIndex, semicolons.Count - 1)] + 1;
                             eventRecord.Details = eventRecord.Details.Substring(0, detailsIndex);
                             this.EventRecords.Add(eventRecord);
-                            decimal eventIndex = eventRecord.EventNumber;
+                            decimal continuationNumber = eventRecord.EventNumber;
 
                             while (semicolonIndex < semicolons.Count)
                             {
                                 EventRecord newEventRecord = new EventRecord();
-                                eventIndex += (decimal)0.1;
+                                continuationNumber += 0.1m;
                                 semicolonIndex += SEMIS_PER_RECORD;
 
                                 previousIndex = detailsIndex;
                                 detailsIndex = semicolons[Math.Min(semicolonIndex, semicolons.Count - 1)] + 1;
 
-                                newEventRecord.EventNumber = eventIndex;
+                                newEventRecord.EventNumber = continuationNumber;
                                 newEventRecord.EventType = "...Continued";
                                 newEventRecord.TimeMsFromMidnight = eventRecord.TimeMsFromMidnight;
                                 newEventRecord.TimeSource = eventRecord.TimeSource;
@@ -518,19 +513,19 @@ namespace Event_File_Reader_9_2
         /// Sleeps 10 ms per step and reports progress every 50 steps, starting at step 0. It stops
         /// early when cancellation is requested.
         /// </summary>
-        public void SumTest(int value, CancellationToken cts, IProgress<int> progress)
+        public void SumTest(int value, CancellationToken token, IProgress<int> progress)
         {
             int sum = 0;
             for (int i = 0; i < value; i++)
             {
-                System.Threading.Thread.Sleep(10);
+                Thread.Sleep(10);
                 sum += i;
                 if (i % 50 == 0)
                 {
                     progress.Report(i);
                 }
 
-                if (cts.IsCancellationRequested)
+                if (token.IsCancellationRequested)
                 {
                     return;
                 }
@@ -583,7 +578,7 @@ namespace Event_File_Reader_9_2
                     using (FileStream inStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                     using (BinaryReader bReader = new BinaryReader(inStream))
                     {
-                        byte[] block_header = bReader.ReadBytes(108);
+                        byte[] block_header = bReader.ReadBytes(NewFileConstants.SizeOfBlockHeader);
 
                         bool isValidBlockHeader = ((NewFileParser)FileParser).ParseBlockHeader(block_header);
                         if (!isValidBlockHeader)
@@ -600,7 +595,7 @@ namespace Event_File_Reader_9_2
                             else
                             {
                                 bReader.BaseStream.Seek(idByteIndex[0], SeekOrigin.Begin);
-                                block_header = bReader.ReadBytes(108);
+                                block_header = bReader.ReadBytes(NewFileConstants.SizeOfBlockHeader);
                                 ((NewFileParser)FileParser).ParseBlockHeader(block_header);
                             }
                         }
@@ -627,7 +622,7 @@ namespace Event_File_Reader_9_2
                     return errorCodeClass;
                 }
 
-                // Store for settingup the blocks of Data File Event Records and Data Event Records that need to be placed within the event file Event Records at specific times.
+                // Store for setting up the blocks of Data File Event Records and Data Event Records that need to be placed within the event file Event Records at specific times.
                 if (eventLogFiles.Contains(fileName) && fileList.Count() > 1)
                 {
                     this.EventFileStartIndices.Add(eventRecords.Count);
@@ -722,7 +717,7 @@ namespace Event_File_Reader_9_2
 
 
 
-                // Store the Indices of all the ancillary block stuff data files for sorting.
+                // Store the indices of event files appropriately for later sorting.
                 if (eventLogFiles.Contains(fileName) && fileList.Count() > 1)
                 {
                     this.EventFileEndIndices.Add(eventRecords.Count);
@@ -833,35 +828,35 @@ namespace Event_File_Reader_9_2
         private void SplitContinueEvents(List<EventRecord> eventRecords, EventRecord er, int maxCharsPerLine, int count)
         {
             // Merge it with the parent record
-            int eventRecord = eventRecords.Count - 1;
+            int parentIndex = eventRecords.Count - 1;
             bool foundMatch = false;
             do
             {
-                if (eventRecords[eventRecord].EventType is null)
+                if (eventRecords[parentIndex].EventType is null)
                 {
                     break;
                 }
-                if (eventRecords[eventRecord].EventType.Equals("Free text") ||
-                    eventRecords[eventRecord].EventType.Equals("PC-generated comment"))
+                if (eventRecords[parentIndex].EventType.Equals("Free text") ||
+                    eventRecords[parentIndex].EventType.Equals("PC-generated comment"))
                 {
-                    eventRecords[eventRecord].Details += er.Details;
+                    eventRecords[parentIndex].Details += er.Details;
                     foundMatch = true;
                 }
                 else
                 {
-                    eventRecord--;
+                    parentIndex--;
                 }
-            } while (!foundMatch || eventRecord < 0);
+            } while (!foundMatch || parentIndex < 0);
 
-            if (eventRecords[eventRecord].Details == null)
+            if (eventRecords[parentIndex].Details == null)
             {
                 eventRecords.Add(er);
             }
-            else if (eventRecords[eventRecord].Details.Length > maxCharsPerLine)
+            else if (eventRecords[parentIndex].Details.Length > maxCharsPerLine)
             {
-                EventRecord temp = eventRecords[eventRecord];
-                eventRecords.RemoveAt(eventRecord);
-                eventRecords.InsertRange(eventRecord, SplitEventRecord(temp, count, maxCharsPerLine, new List<EventRecord>()));
+                EventRecord temp = eventRecords[parentIndex];
+                eventRecords.RemoveAt(parentIndex);
+                eventRecords.InsertRange(parentIndex, SplitEventRecord(temp, count, maxCharsPerLine, new List<EventRecord>()));
             }
         }
 
@@ -895,9 +890,9 @@ namespace Event_File_Reader_9_2
             }
 
             // Extract block header
-            byte[] block_header = filebytes.SubArray(blockheaderByteIndex[0], 108);
+            byte[] block_header = filebytes.SubArray(blockheaderByteIndex[0], NewFileConstants.SizeOfBlockHeader);
 
-            bool isValidBlockHeader = ((NewFileParser)FileParser).ParseBlockHeader(block_header);
+            ((NewFileParser)FileParser).ParseBlockHeader(block_header);
 
             // Concatenate the event data into one contiguous array.
             List<byte> eventsByte = ((NewFileParser)FileParser).ExtractEventsFromAllFileBytes(filebytes, blockheaderByteIndex);
@@ -930,22 +925,21 @@ namespace Event_File_Reader_9_2
             eventRecord = new EventRecord();
 
             FileParser = new NewFileParser();
-            int fileNumberTemp = 0;
             int previousFileNumber = 0, nextFileNumber = 0;
             double previousFileTimestamp = 0, nextFileTimestamp = 0;
 
-            int isError = ExtractEventBytesBlockFormat(data, id, filename);
+            int extractStatus = ExtractEventBytesBlockFormat(data, id, filename);
 
             // ExtractEventBytesBlockFormat returns an ErrorStatus value as an int. Only positive
             // values are treated as errors.
-            if (isError > 0)
+            if (extractStatus > 0)
             {
-                errorCodeClass.ErrorStatus = (ErrorStatus)isError;
+                errorCodeClass.ErrorStatus = (ErrorStatus)extractStatus;
                 return errorCodeClass;
             }
 
             // Iterate through and parse event bytes
-            ParseEventBytes(ref eventRecord, ref eventRecords, ref fileNumberTemp, ref nextFileNumber, ref previousFileTimestamp, ref nextFileTimestamp);
+            ParseEventBytes(ref eventRecord, ref eventRecords, ref previousFileNumber, ref nextFileNumber, ref previousFileTimestamp, ref nextFileTimestamp);
 
             // Set continuation events
             SetContinuationEvents(eventRecords);
@@ -972,18 +966,12 @@ namespace Event_File_Reader_9_2
             DataFileEndIndices = new List<int>();
 
             byte[] id = BitConverter.GetBytes(NewFileConstants.ConstId);
-            byte[] eventsBytes;
-
-
-            int eventIndex = 0;
 
             EventRecord er = new EventRecord();
             er.Header = "";
             eventRecords.Add(er);
-            int fileNumberTemp = 0;
             int previousFileNumber = 0, nextFileNumber = 0;
             double previousFileTimestamp = 0, nextFileTimestamp = 0;
-            DateTime startTime = DateTime.Now;
 
             for (int i = 0; i < fileList.Count; i++)
             {
@@ -991,13 +979,13 @@ namespace Event_File_Reader_9_2
                 // The whole file is read into memory. Block headers are found by searching the
                 // bytes, not by reading fixed offsets.
                 byte[] fileBytes = File.ReadAllBytes(fileName);
-                int isError = ExtractEventBytesBlockFormat(fileBytes, id, fileName);
+                int extractStatus = ExtractEventBytesBlockFormat(fileBytes, id, fileName);
                 // A file without blocks is skipped after the warning, as in ParseNewFileFormat.
-                if (isError != (int)ErrorStatus.Ok)
+                if (extractStatus != (int)ErrorStatus.Ok)
                 {
                     continue;
                 }
-                // Store for settingup the blocks of Data File Event Records and Data Event Records that need to be placed within the event file Event Records at specific times.
+                // Store for setting up the blocks of Data File Event Records and Data Event Records that need to be placed within the event file Event Records at specific times.
                 if (eventLogFiles.Contains(fileName) && fileList.Count() > 1)
                 {
                     this.EventFileStartIndices.Add(eventRecords.Count);
@@ -1008,9 +996,9 @@ namespace Event_File_Reader_9_2
                     this.DataFileStartIndices.Add(eventRecords.Count);
                 }
 
-                ParseEventBytes(ref er, ref eventRecords, ref fileNumberTemp, ref nextFileNumber, ref previousFileTimestamp, ref nextFileTimestamp);
+                ParseEventBytes(ref er, ref eventRecords, ref previousFileNumber, ref nextFileNumber, ref previousFileTimestamp, ref nextFileTimestamp);
 
-                // Store the Indices of all the ancillary block stuff data files for sorting.
+                // Store the indices of event files appropriately for later sorting.
                 if (eventLogFiles.Contains(fileName) && fileList.Count() > 1)
                 {
                     this.EventFileEndIndices.Add(eventRecords.Count);
@@ -1170,7 +1158,6 @@ namespace Event_File_Reader_9_2
         private RecordingSet[] GetRecordings(List<EventRecord> eventRecords)
         {
             int len = eventRecords.Count;
-            int startIndex = 0;
             int startRecordingIndex = 0;
             List<RecordingSet> recordings = new List<RecordingSet>(1000);
 
@@ -1199,8 +1186,7 @@ namespace Event_File_Reader_9_2
         /// </summary>
         private FileStart[] GetFileStartTimes (List<EventRecord> eventRecords)
         {
-            int startCount = 50000;
-            List<FileStart> fileStartTimes = new List<FileStart>(startCount);
+            List<FileStart> fileStartTimes = new List<FileStart>(50000);
 
             for (int i = 0; i < eventRecords.Count; i++)
             {
@@ -1245,7 +1231,7 @@ namespace Event_File_Reader_9_2
                     // as "File index=".
                     char fileIndexDelimiter = (FileFormat == FileType.OldFileEventLogFile) ? ':' : '=';
 
-                    string fileIndex = details[j].Split(fileIndexDelimiter)[1]; ;
+                    string fileIndex = details[j].Split(fileIndexDelimiter)[1];
                     int.TryParse(fileIndex, out int fileIndexInt);
 
                     return fileIndexInt;
