@@ -53,15 +53,15 @@ namespace Event_File_Reader_9_2
 
             // The first 8 bytes must hold the block constant. Otherwise the header is rejected
             // before any other field is read.
-            bool validFile = CheckBlockConstId(headerBytes.SubArray(0, 8));
+            bool validFile = CheckBlockConstId(headerBytes.SubArray(ConstIdStartIndex, ConstIdNumBytes));
             if (!validFile)
             {
                 return false;
             }
 
 
-            FileFormatId = BitConverter.ToUInt32(headerBytes, 8);
-            SizeOfBlock = BitConverter.ToUInt32(headerBytes, 12);
+            FileFormatId = BitConverter.ToUInt32(headerBytes, FileFormatStartIndex);
+            SizeOfBlock = BitConverter.ToUInt32(headerBytes, BlockSizeStartIndex);
 
             if (SizeOfBlock == 0)
             {
@@ -72,11 +72,11 @@ namespace Event_File_Reader_9_2
             // check above prevents a division by zero here.
             NumberOfBlocksInFile = NewFileConstants.BytesInFile / SizeOfBlock;
             // Bytes 20 to 23 of the header are not read.
-            TimeStampMsFromMidnight = BitConverter.ToUInt32(headerBytes, 16);
+            TimeStampMsFromMidnight = BitConverter.ToUInt32(headerBytes, TimeStampStartIndex);
 
             // The 84 bytes from offset 24 form 21 uints, read as 7 triples of (type, offset,
             // size). The header must therefore be at least 108 bytes long.
-            ParsePartitionInformation(headerBytes.SubArray(24, 84));
+            ParsePartitionInformation(headerBytes.SubArray(PartitionInformationStartIndex, PartitionInformationNumBytes));
 
             return true;
             
@@ -93,7 +93,7 @@ namespace Event_File_Reader_9_2
             // Returns every position in the event bytes where the 4-byte record marker occurs,
             // taken in BitConverter's byte order. Each position is a start index for
             // ParseEventRecord.
-            return EventData.ToArray().FindSubarray(BitConverter.GetBytes(1499027801));
+            return EventData.FindSubarray(BitConverter.GetBytes(EventFile.EventHeader.EventStartConstId));
         }
 
         /// <summary>
@@ -109,24 +109,24 @@ namespace Event_File_Reader_9_2
             // The record length is a ushort at offset 4 and counts from the record's first byte,
             // including the 4-byte marker found by GetEventIndices. The fixed header holds the
             // type at byte 6 and the tick count at bytes 8 to 15. Details start at byte 16.
-            ushort sizeBytes = BitConverter.ToUInt16(EventData, startIndex + 4);
+            ushort sizeBytes = BitConverter.ToUInt16(EventData, startIndex + EventFile.EventHeader.EventRecordSizeOffset);
 
             byte[] recordBytes = EventData.SubArray(startIndex, sizeBytes);
 
-            char recordType = (char)recordBytes[6];
+            char recordType = (char)recordBytes[EventFile.EventHeader.DescriptorByteOffset];
             LogRecordFormats recordTypeEnum = (LogRecordFormats)recordType;
 
 
             // The 64-bit tick count at offset 8 is scaled by 16 / 600000 and kept as a double. For
             // example, 37500 ticks give 37500 * 16 / 600000 = 1.0. The uint cast on the next line
             // drops any fraction before the value is formatted.
-            double rawTimestamp = BitConverter.ToUInt64(recordBytes, 8) * 16UL / 600000d;
+            double rawTimestamp = BitConverter.ToUInt64(recordBytes, EventFile.EventHeader.TimeStampOffset) * 16UL / 600000d;
 
             string timestampString = DateTimeConversion.ConvertTime((uint)(rawTimestamp), true, false);
 
 
 
-            int detailsStart = 16;
+            int detailsStart = EventFile.EventHeader.EventParametersOffset;
 
             // Details are every byte after the 16-byte fixed header. Each GetDetails case reads
             // fixed offsets inside this slice, so a short record ends in that method's catch and
@@ -227,12 +227,12 @@ namespace Event_File_Reader_9_2
             // Only partitions of type 1 are taken. If several entries match, the last one wins. If
             // none match, the offset and size stay at their previous values, which are zero on a
             // new parser.
-            for (int i = 0; i < partitionInfo.Length; i += 3)
+            for (int i = 0; i < partitionInfo.Length; i += SizeOfDataStructureAsUInt32)
             {
-                if (partitionInfo[i]==1)
+                if (partitionInfo[i + DataStruct.DataTypeIndex] == (uint)DataType.EventData)
                 {
-                    OffsetOfEventData= (int)partitionInfo[i + 1];
-                    EventDataSizeInBytes = (int)partitionInfo[i + 2];
+                    OffsetOfEventData= (int)partitionInfo[i + DataStruct.PartitionStart];
+                    EventDataSizeInBytes = (int)partitionInfo[i + DataStruct.PartitionSize];
                 }
             }
         }
@@ -245,7 +245,7 @@ namespace Event_File_Reader_9_2
         public bool CheckBlockConstId(byte[] constIdInBytes)
         {
            long fileFormatIdConst = BitConverter.ToInt64(constIdInBytes, 0);
-            return 1311862289879044335L == fileFormatIdConst;
+            return ConstId == fileFormatIdConst;
         }
         #endregion
 
@@ -281,21 +281,21 @@ namespace Event_File_Reader_9_2
                     case LogRecordFormats.AliveRecord:
                         return "";
                     case LogRecordFormats.StimulusRecord:
-                        ushort phase_width = BitConverter.ToUInt16(details, 0);
-                        ushort pulse_period = BitConverter.ToUInt16(details, 2);
-                        ushort amplitude1 = BitConverter.ToUInt16(details, 4);
-                        ushort amplitude2 = BitConverter.ToUInt16(details, 6);
-                        byte stim_info = details[8];
+                        ushort phase_width = BitConverter.ToUInt16(details, EventFile.StimulusEventParameters.PhaseWidthOffset);
+                        ushort pulse_period = BitConverter.ToUInt16(details, EventFile.StimulusEventParameters.PulsePeriodOffset);
+                        ushort amplitude1 = BitConverter.ToUInt16(details, EventFile.StimulusEventParameters.AmpAOffset);
+                        ushort amplitude2 = BitConverter.ToUInt16(details, EventFile.StimulusEventParameters.AmpBOffset);
+                        byte stim_info = details[EventFile.StimulusEventParameters.MuxByteOffset];
                         // The low nibble is shown as Electrode1 and the high nibble as Electrode2.
                         // For example, 0x21 shows 1 and 2.
-                        int electrode_num = stim_info & 0x0F;          // 0x0F: Mask for bits 0-3:
-                        int isiunit = (stim_info >> 4) & 0x0F;   // 0x0F: Mask for bits 4-7:
-                        byte pulsecount = details[9];
+                        int electrode1 = stim_info & 0x0F;          // 0x0F: Mask for bits 0-3:
+                        int electrode2 = (stim_info >> 4) & 0x0F;   // 0x0F: Mask for bits 4-7:
+                        byte pulsecount = details[EventFile.StimulusEventParameters.PulseCountOffset];
 
                         return "Stimulus:{Electrode1 = "
-                            + electrode_num.ToString()
+                            + electrode1.ToString()
                             + "; Electrode2 = "
-                            + isiunit.ToString()
+                            + electrode2.ToString()
                             + ", Phase Width = "
                             + phase_width.ToString()
                             + "us; Pulse Period = "
@@ -311,27 +311,24 @@ namespace Event_File_Reader_9_2
                     case LogRecordFormats.CommentRecord:
                         // Comment, continuation and text records decode the whole details slice as
                         // UTF-8, including any trailing padding bytes.
-                        string comment = Encoding.UTF8.GetString(details, 0, details.Length);
-                        return comment;
+                        return Encoding.UTF8.GetString(details, 0, details.Length);
                     case LogRecordFormats.ContinuationRecord:
-                        string continuation = Encoding.UTF8.GetString(details, 0, details.Length);
-                        return continuation;
+                        return Encoding.UTF8.GetString(details, 0, details.Length);
                     case LogRecordFormats.FastResetRecord:
                         return "";
                     case LogRecordFormats.NewFileRecord:
                         string newFileString = "";
-                        uint threshold = BitConverter.ToUInt32(details, 0);
+                        uint threshold = BitConverter.ToUInt32(details, EventFile.NewFile.DateOffset);
                         newFileString += GetParamDisplay((char)RecordZone.lzLogger, (char)LoggerRecordZoneIndices.lziFileThreshold, threshold, "; ");
                         // The file index is zero-padded to three digits, so 7 shows as "007".
-                        newFileString += "File index = " + BitConverter.ToUInt16(details, 4).ToString().PadLeft(3, '0') + "; ";
+                        newFileString += "File index = " + BitConverter.ToUInt16(details, EventFile.NewFile.FileNumberOffset).ToString().PadLeft(3, '0') + "; ";
                         // This stores the channel count on the parser as a side effect, so later
                         // records see the value from the most recent new-file record.
-                        NumberOfChannels = BitConverter.ToUInt16(details, 6);
+                        NumberOfChannels = BitConverter.ToUInt16(details, EventFile.NewFile.NumberOfChannelsOffset);
                         newFileString += "Number of channels = " + NumberOfChannels + "; ";
                         // Parameter rows begin right after the threshold (4 bytes), file index (2
                         // bytes) and channel count (2 bytes).
-                        int i = 8;
-                        newFileString += GetAdditionalParameters(i, details);
+                        newFileString += GetAdditionalParameters(EventFile.NewFile.ParametersOffset, details);
                         return newFileString;
 
                     case LogRecordFormats.LedRecord:
@@ -349,8 +346,7 @@ namespace Event_File_Reader_9_2
                         return "Second LED off";
 
                     case LogRecordFormats.TextRecord:
-                        string text = Encoding.UTF8.GetString(details, 0, details.Length);
-                        return text;
+                        return Encoding.UTF8.GetString(details, 0, details.Length);
 
                     case LogRecordFormats.PulseIRecord:
                         byte pin_num = details[0];
@@ -365,7 +361,7 @@ namespace Event_File_Reader_9_2
                         }
 
                         // The pin is shown one-based, so byte 0 prints as pin 1.
-                        return "Digital in " + Convert.ToString(edge_display) + " edge on pin number " + Convert.ToString(pin_num + 1);
+                        return "Digital in " + edge_display + " edge on pin number " + Convert.ToString(pin_num + 1);
                         
 
                     case LogRecordFormats.PulseORecord:
@@ -385,19 +381,19 @@ namespace Event_File_Reader_9_2
 
                         // The pin byte is printed as stored, without the +1 used for digital
                         // inputs.
-                        return "Digital out " + Convert.ToString(edge_display) + " edge on pin " + pin_num.ToString();
+                        return "Digital out " + edge_display + " edge on pin " + pin_num.ToString();
                         
 
                     case LogRecordFormats.IrigRecord:
                         return ("IRIG-J2 timecode start.");
 
                     case LogRecordFormats.ModeChangeRecord:
-                        char current_rmode = (char)details[0];
-                        char current_rmode_flags = (char)details[1];
-                        char next_rmode = (char)details[2];
-                        char next_rmode_flags = (char)details[3];
+                        char current_rmode = (char)details[EventFile.ModeChangeParameters.OldModeOffset];
+                        char current_rmode_flags = (char)details[EventFile.ModeChangeParameters.OldSwitchStateOffset];
+                        char next_rmode = (char)details[EventFile.ModeChangeParameters.NewModeOffset];
+                        char next_rmode_flags = (char)details[EventFile.ModeChangeParameters.NewSwitchStateOffset];
 
-                        string old_mode_display = "";
+                        string new_mode_display = "";
                         // When the mode changes, the mode text is returned, followed by the
                         // recording start or stop when the recording flags change too.
                         if (next_rmode != current_rmode) {
@@ -405,22 +401,22 @@ namespace Event_File_Reader_9_2
 
                             {
                                 case Modes.FlightMode:
-                                    old_mode_display = "baseline";
+                                    new_mode_display = "baseline";
                                     break;
 
                                 case Modes.MonitorMode:
-                                    old_mode_display = "monitor";
+                                    new_mode_display = "monitor";
                                     break;
 
                                 default:
-                                    old_mode_display = "unkown";
+                                    new_mode_display = "unkown";
                                     break;
                             }
 
-                            String logString = "Entered " + old_mode_display + " mode";
+                            String logString = "Entered " + new_mode_display + " mode";
 
                             if (next_rmode_flags != current_rmode_flags) {
-                                logString += " and " + (((next_rmode_flags & 2) >> 1) != 0 ? "started recording" : "stopped recording");
+                                logString += " and " + (((next_rmode_flags & StreamingOnMask) >> 1) != 0 ? "started recording" : "stopped recording");
                             }
 
                             return logString;
@@ -428,7 +424,7 @@ namespace Event_File_Reader_9_2
 
                         if (next_rmode_flags != current_rmode_flags) {
                             // Bit 1 of the new flags tells whether recording started or stopped.
-                            int started_recording = (next_rmode_flags & 2) >> 1;
+                            int started_recording = (next_rmode_flags & StreamingOnMask) >> 1;
                             if (started_recording != 0) {
                                 return "Started recording";
                             }
@@ -443,16 +439,14 @@ namespace Event_File_Reader_9_2
                         return "";
 
                     case LogRecordFormats.RecordingParamsRecord:
-                        i = 0;
-                        newFileString = GetAdditionalParameters(i, details);
-                        return newFileString;
+                        return GetAdditionalParameters(0, details);
 
                     case LogRecordFormats.ParamChangeRecord:
-                        uint value = BitConverter.ToUInt32(details, 0);
-                        uint res = BitConverter.ToUInt32(details, 4);
+                        uint value = BitConverter.ToUInt32(details, EventFile.ParameterChangeParams.NewValueOffset);
+                        uint oldValue = BitConverter.ToUInt32(details, EventFile.ParameterChangeParams.OldValueOffset);
 
-                        char zone = (char)details[8];
-                        char param_index = (char)details[9];
+                        char zone = (char)details[EventFile.ParameterChangeParams.ZoneOffset];
+                        char param_index = (char)details[EventFile.ParameterChangeParams.IndexOffset];
                         return GetParamDisplay(zone, param_index, value, "");
                         
                     case LogRecordFormats.DinStatusRecord:
@@ -477,7 +471,7 @@ namespace Event_File_Reader_9_2
                                 bool port_state_bool = BitwiseCheck(port_state, pinIndex);
                                 if (port_state_bool) {
                                     dinString += " Digital in rising edge on pin number "
-                                        + System.Convert.ToString(pinIndex + 1)
+                                        + Convert.ToString(pinIndex + 1)
                                         + string.Format(". Event name: {0};", placeHolderName);
                                 }
                                 else {
@@ -497,19 +491,18 @@ namespace Event_File_Reader_9_2
                         return BitConverter.ToString(details);
 
                     case LogRecordFormats.GpsOnePpsRecordLogger:
-                        string gpsString = "GPS logger pulse";
-                        return gpsString;
+                        return "GPS logger pulse";
 
                     case LogRecordFormats.StartupRecord:
-                        uint rfFrequency = BitConverter.ToUInt32(details, 0);
-                        uint dataRateId = BitConverter.ToUInt32(details, 4);
-                        UInt32 deviceId = BitConverter.ToUInt32(details, 8);
-                        uint hardwareVersion = BitConverter.ToUInt32(details, 12);
-                        uint headStageId = BitConverter.ToUInt32(details, 16);
+                        uint rfFrequency = BitConverter.ToUInt32(details, EventFile.StartupEventParameters.RfFrequencyOffset);
+                        uint dataRateId = BitConverter.ToUInt32(details, EventFile.StartupEventParameters.RfDatarateOffset);
+                        UInt32 deviceId = BitConverter.ToUInt32(details, EventFile.StartupEventParameters.DeviceTypeOffset);
+                        uint hardwareVersion = BitConverter.ToUInt32(details, EventFile.StartupEventParameters.HardwareVersionOffset);
+                        uint headStageId = BitConverter.ToUInt32(details, EventFile.StartupEventParameters.HeadStageOffset);
                         string deviceName = GenerateLoggerTypeString((DeviceIdConstant)deviceId, hardwareVersion, headStageId);
-                        uint SwVersion = BitConverter.ToUInt32(details, 20);
-                        uint ModuleId = BitConverter.ToUInt32(details, 24);
-                        uint LastFileWritten = BitConverter.ToUInt32(details, 28);
+                        uint SwVersion = BitConverter.ToUInt32(details, EventFile.StartupEventParameters.SoftwareVersionOffset);
+                        uint ModuleId = BitConverter.ToUInt32(details, EventFile.StartupEventParameters.ModuleIdOffset);
+                        uint LastFileWritten = BitConverter.ToUInt32(details, EventFile.StartupEventParameters.LastFileWrittenOffset);
                         string rangeText;
                         switch ((AvailableDataRates)dataRateId) {
                             case AvailableDataRates.VerySlowRate:
@@ -551,7 +544,7 @@ namespace Event_File_Reader_9_2
                         float battery_voltage = BitConverter.ToSingle(details, 0);
 
                         // A raw value of 10000 gives 1.0.
-                        float buttonTemperature = (float)BitConverter.ToUInt16(details, 4) / 10000.0f;
+                        float buttonTemperature = BitConverter.ToUInt16(details, 4) / 10000.0f;
                         // A raw value of 100 gives 0.5 * 100 - 122 = -72.
                         float rssi = 0.5f * BitConverter.ToUInt16(details, 6) - 122.0f;
                         // Bytes 10 and 11 hold the mode and switches, so the impedances start at
@@ -634,7 +627,7 @@ namespace Event_File_Reader_9_2
             // where this method left byteIndex.
             string paramName = GetParamName(zone, index) + " = ";
             DeviceIdConstant deviceId = (DeviceIdConstant)value;
-            byteIndex += 6;
+            byteIndex += EventFile.NewFile.SizeOfParameterInBytes;
             GetZoneIndexValue(details, byteIndex, out zone, out index, out value);
             // If the second row is not the logger hardware-version row, nothing is shown for the
             // device type. byteIndex has already moved past the device-type row by then.
@@ -648,13 +641,13 @@ namespace Event_File_Reader_9_2
 
             uint hwVersion = value;
 
-            byteIndex += 6;
+            byteIndex += EventFile.NewFile.SizeOfParameterInBytes;
             GetZoneIndexValue(details, byteIndex, out zone, out index, out value);
 
             // The zone and index of the third row are not checked, and its value is always taken
             // as the headstage. byteIndex moves past it too.
             uint headstageValue = value;
-            byteIndex += 6;
+            byteIndex += EventFile.NewFile.SizeOfParameterInBytes;
 
             return paramName + GenerateLoggerTypeString(deviceId, hwVersion, headstageValue) + "; ";
         }
@@ -681,7 +674,7 @@ namespace Event_File_Reader_9_2
 
                     // Based on available headstage
                     if (HwVersion == 0) {
-                        if (headstageValue == 13) {
+                        if (headstageValue == (uint)HeadstageTypes.SpikeLog64) {
                             display_string += "SpikeLog64";
                         }
                         else {
@@ -689,14 +682,13 @@ namespace Event_File_Reader_9_2
                         }
                     }
                     else if (HwVersion == 1) {
-                        display_string = "";
                         switch (headstageValue) {
-                            case 14: display_string = "SpikeLog128"; break;                            
-                            case 16: display_string = "SpikeLog64C"; break;
-                            case 17: display_string = "SpikeLog64D"; break;
-                            case 18: display_string = "SpikeLog64E"; break;
-                            case 15: display_string = "Cereport"; break;
-                            case 19: display_string = "Cereport2"; break;
+                            case (uint)HeadstageTypes.SpikeLog128: display_string = "SpikeLog128"; break;                            
+                            case (uint)HeadstageTypes.SpikeLog64C: display_string = "SpikeLog64C"; break;
+                            case (uint)HeadstageTypes.SpikeLog64D: display_string = "SpikeLog64D"; break;
+                            case (uint)HeadstageTypes.SpikeLog64E: display_string = "SpikeLog64E"; break;
+                            case (uint)HeadstageTypes.Cereport: display_string = "Cereport"; break;
+                            case (uint)HeadstageTypes.Cereport2: display_string = "Cereport2"; break;
                             default: display_string = "Unknown logger type"; break;
                         }
                         
@@ -767,13 +759,13 @@ namespace Event_File_Reader_9_2
                 }
                 else {
                     param_display += GetParamDisplay(zone, index, value, "; ");
-                    byteIndex += 6;
+                    byteIndex += EventFile.NewFile.SizeOfParameterInBytes;
                 }
                 GetZoneIndexValue(details, byteIndex, out zone, out index, out value);
             }
 
             // Skips the end row. If nothing follows it, only the rows read so far are returned.
-            byteIndex += 6;
+            byteIndex += EventFile.NewFile.SizeOfParameterInBytes;
             if (byteIndex >= details.Length) {
                 return param_display;
             }
@@ -785,7 +777,7 @@ namespace Event_File_Reader_9_2
             // Values are collected until 0xFFFF. If the terminator is missing, the read throws and
             // GetDetails returns an empty string for the whole record.
             for (ushort val = BitConverter.ToUInt16(details, byteIndex); val != key_end; val = BitConverter.ToUInt16(details, byteIndex)) {
-                valueList.Add((int)val);
+                valueList.Add(val);
                 byteIndex += 2;
             }
 
@@ -812,9 +804,9 @@ namespace Event_File_Reader_9_2
         {
             // Row layout is a 1-byte zone, a 1-byte index and a 4-byte value in machine byte
             // order, for 6 bytes in total.
-            zone = (char)details[byteIndex];
-            index = (char)details[byteIndex + 1];
-            value = BitConverter.ToUInt32(details, byteIndex + 2);
+            zone = (char)details[byteIndex + EventFile.NewFile.ZoneOffsetInParameter];
+            index = (char)details[byteIndex + EventFile.NewFile.IndexOffsetInParameter];
+            value = BitConverter.ToUInt32(details, byteIndex + EventFile.NewFile.ValueOffsetInParameter);
         }
 
         #endregion
