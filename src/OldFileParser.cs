@@ -31,7 +31,7 @@ namespace Event_File_Reader_9_2
         /// </summary>
         internal string ReadHeader(BinaryReader br)
         {
-            byte[] eventBuffer = new byte[100];
+            byte[] eventBuffer;
             UInt32 dataValue;
             string eventLog = "General information (when this file was initialized): ";
             int paramNum = 0;
@@ -42,26 +42,26 @@ namespace Event_File_Reader_9_2
                 // boundaries.
                 eventBuffer = br.ReadBytes(6);
 
-                char eventId1 = (char)eventBuffer[0];
-                char eventId2 = (char)eventBuffer[1];
+                char zone = (char)eventBuffer[0];
+                char index = (char)eventBuffer[1];
                 dataValue = BitConverter.ToUInt32(eventBuffer.SubArray(2, 4), 0);
 
                 /* Not stop or empty */
-                if (eventId1 != 0xFF && eventId2 != 0xFF)
+                if (zone != 0xFF && index != 0xFF)
                 {
-                    if (eventId1 == 0x01 && eventId2 == 0x00)
+                    if (zone == (char)ParamZones.Stimulator && index == (char)StimZone.ClockPeriod)
                     { //Stim Period
                         StimPeriod = dataValue;
                     }
-                    else if (eventId1 == 0x01 && eventId2 == 0x01)
+                    else if (zone == (char)ParamZones.Stimulator && index == (char)StimZone.DacResolution)
                     { //Dac resolution
                         DacResolution = dataValue;
                     }
-                    else if (eventId1 == 0x00 && eventId2 == 0x00)
+                    else if (zone == (char)ParamZones.System && index == (char)LoggerRecordZoneIndices.lziDeviceType)
                     { //Device Id
                         // The device id fixes the channel count, which later sets how many gain
                         // bytes a recording-parameters record carries.
-                        Device_ID = (DeviceIdConstant)(int)dataValue;
+                        Device_ID = (DeviceIdConstant)dataValue;
 
                         /* Adjust channel count */
                         switch (Device_ID)
@@ -91,7 +91,7 @@ namespace Event_File_Reader_9_2
                     }
                     else
                     {
-                        eventLog += GetParamDisplay((char)eventId1, (char)eventId2, dataValue, "; ");
+                        eventLog += GetParamDisplay(zone, index, dataValue, "; ");
                     }
                 }
 
@@ -175,7 +175,7 @@ namespace Event_File_Reader_9_2
                 case LogRecordFormats.StimulusRecord:
                     uint electrode1;
                     uint electrode2;
-                    decimal phaseWidth1;
+                    decimal phaseWidth;
                     decimal pulsePeriod;
                     decimal amplitude1;
                     decimal amplitude2;
@@ -187,7 +187,7 @@ namespace Event_File_Reader_9_2
                     electrode2 = (uint)((parameters & 0xF0) >> 4);
                     // Raw counts are scaled by StimPeriod/1e6. For example, StimPeriod 500000 and
                     // a raw value of 40 give 0.5 * 40 = 20 us.
-                    phaseWidth1 = (StimPeriod / 1000000M) * BitConverter.ToUInt16(payloadByteArray, 0);
+                    phaseWidth = (StimPeriod / 1000000M) * BitConverter.ToUInt16(payloadByteArray, 0);
                     pulsePeriod = (StimPeriod / 1000000M) * BitConverter.ToUInt16(payloadByteArray, 2);
                     // Amplitudes scale the same way with DacResolution.
                     amplitude1 = (DacResolution / 1000000M) * BitConverter.ToUInt16(payloadByteArray, 4);
@@ -196,7 +196,7 @@ namespace Event_File_Reader_9_2
 
                     return "Stimulus:{Electrode1 = " + Convert.ToString(electrode1) +
                                          "; Electrode2 = " + Convert.ToString(electrode2) +
-                                         "; Phase Width = " + Convert.ToString(phaseWidth1) + "us; " +
+                                         "; Phase Width = " + Convert.ToString(phaseWidth) + "us; " +
                                          "Pulse Period = " + Convert.ToString(pulsePeriod) + "us; " +
                                          "Amplitude1 = " + Convert.ToString(amplitude1) + "uA; " +
                                          "Amplitude2 = " + Convert.ToString(amplitude2) + "uA; " +
@@ -228,35 +228,35 @@ namespace Event_File_Reader_9_2
                     int portpin1 = Math.Min(parameters & 0xFF, 3);
                     // The high byte of parameters holds the edge type. Any edge type other than
                     // rising or falling leaves the edge word empty.
-                    EdgeTypes b = (EdgeTypes)((parameters & 0xFF00) >> 8);
-                    string edptype = "";
-                    if (b == EdgeTypes.RisingEdge)
+                    EdgeTypes inEdgeType = (EdgeTypes)((parameters & 0xFF00) >> 8);
+                    string inEdgeText = "";
+                    if (inEdgeType == EdgeTypes.RisingEdge)
                     {
-                        edptype = "rising";
+                        inEdgeText = "rising";
                     }
-                    else if (b == EdgeTypes.FallingEdge)
+                    else if (inEdgeType == EdgeTypes.FallingEdge)
                     {
-                        edptype = "falling";
+                        inEdgeText = "falling";
                     }
-                    return "Digital in " + Convert.ToString(edptype) + " edge on pin number " + Convert.ToString(portpin1 + 1);
+                    return "Digital in " + inEdgeText + " edge on pin number " + Convert.ToString(portpin1 + 1);
 
 
                 case LogRecordFormats.PulseORecord:
-                    EdgeTypes p = (EdgeTypes)((parameters & 0xFF00) >> 8);
-                    string e = "";
-                    if (p == EdgeTypes.RisingEdge)
+                    EdgeTypes outEdgeType = (EdgeTypes)((parameters & 0xFF00) >> 8);
+                    string outEdgeText = "";
+                    if (outEdgeType == EdgeTypes.RisingEdge)
                     {
-                        e = "rising";
+                        outEdgeText = "rising";
                     }
-                    else if (p == EdgeTypes.FallingEdge)
+                    else if (outEdgeType == EdgeTypes.FallingEdge)
                     {
-                        e = "falling";
+                        outEdgeText = "falling";
                     }
-                    else if (p == EdgeTypes.TrainFirstEdge)
+                    else if (outEdgeType == EdgeTypes.TrainFirstEdge)
                     {
                         return "Digital out pulse train start";
                     }
-                    return "Digital out " + Convert.ToString(e) + " edge.";
+                    return "Digital out " + outEdgeText + " edge.";
 
 
                 case LogRecordFormats.IrigRecord:
@@ -264,15 +264,15 @@ namespace Event_File_Reader_9_2
 
                 case LogRecordFormats.ModeChangeRecord:
                     byte modeType = (byte)(parameters & 0xFF);
-                    int recordingState = (byte)((parameters & 0xFF00) >> 8);
+                    int recordingState = (parameters & 0xFF00) >> 8;
                     // The first two payload bytes hold the mode and recording state from before
                     // the change, and are compared against the new values in parameters.
-                    char[] recordingStateBefore = Encoding.ASCII.GetString(payloadByteArray).ToCharArray();
-                    char recordingStateBeforeL = recordingStateBefore[0];
-                    char recordingStateBeforeR = recordingStateBefore[1];
+                    char[] payloadChars = Encoding.ASCII.GetString(payloadByteArray).ToCharArray();
+                    char previousMode = payloadChars[0];
+                    char previousRecordingState = payloadChars[1];
                     string mode = "";
 
-                    if ((char)modeType != recordingStateBeforeL)
+                    if ((char)modeType != previousMode)
                     {
                         switch ((Modes)modeType)
                         {
@@ -289,14 +289,14 @@ namespace Event_File_Reader_9_2
                         string modeDetail = "Entered " + mode + " mode";
                         // When the recording state changed as well, the text ends in " and " and
                         // the state change is not described here.
-                        modeDetail += (recordingState != recordingStateBeforeR) ? " and " : "";
+                        modeDetail += (recordingState != previousRecordingState) ? " and " : "";
                         return modeDetail;
                     }
-                    else if (recordingState != recordingStateBeforeR)
+                    else if (recordingState != previousRecordingState)
                     {
                         // Bit 1 of the recording state is the recording flag. For example, a state
                         // of 0x02 gives "Started recording".
-                        int newRecordingState = (recordingState & 0x02) >> 1;
+                        int newRecordingState = (recordingState & StreamingOnMask) >> 1;
 
                         return (newRecordingState != 0) ? "Started recording" : "Stopped recording";
                     }
@@ -309,11 +309,10 @@ namespace Event_File_Reader_9_2
                     return "";
 
                 case LogRecordFormats.RecordingParamsRecord:
-                    // byteLen, cycleLength and words are all derived from the payload length.
+                    // cycleLength and words are both derived from the payload length.
                     // cycleLength is half the payload byte count, so the loop can address every
                     // 16-bit word.
                     int payloadLength = numPayloadLines * 8;
-                    int byteLen = payloadLength / 6;
                     int cycleLength = payloadLength / 2;
                     string details = "";
 
@@ -324,37 +323,37 @@ namespace Event_File_Reader_9_2
 
                     for (int i = 0; i < cycleLength; i++)
                     {
-                        char pm1 = (char)(words[i] & 0xFF);
-                        char pm2 = (char)((words[i] & 0xFF00) >> 8);
+                        char zone = (char)(words[i] & 0xFF);
+                        char index = (char)((words[i] & 0xFF00) >> 8);
 
                         // Channel gains 
-                        if (pm1 == 0x07 && pm2 == 0xFF)
+                        if (zone == (char)ParamZones.Channel && index == 0xFF)
                         {
                             // The gain id word is followed by one gain byte per channel. With 16
                             // channels that is 16 bytes, or 8 words, skipped after the loop's own
                             // increment.
-                            byte[] words2 = payloadByteArray.SubArray(2 * (i + 1), (int)NumberOfChannels);
-                            int[] channelGains = new int[words2.Length];
+                            byte[] gainBytes = payloadByteArray.SubArray(2 * (i + 1), (int)NumberOfChannels);
+                            int[] channelGains = new int[gainBytes.Length];
                             for (int chgain = 0; chgain < NumberOfChannels; chgain++)
                             {
-                                channelGains[chgain] = words2[chgain];
+                                channelGains[chgain] = gainBytes[chgain];
                             }
-                            details += GetParamDisplay(pm1, pm2, 0, "; ", channelGains);
+                            details += GetParamDisplay(zone, index, 0, "; ", channelGains);
                             i += (int)NumberOfChannels / 2;
                         }
-                        else if (pm1 != 0xFF && pm2 != 0xFF)
+                        else if (zone != 0xFF && index != 0xFF)
                         {
                             // An ordinary parameter is the id word plus a 4-byte value, 3 words in
                             // all. The loop adds 1, so 2 more are skipped here.
-                            uint data2 = BitConverter.ToUInt32(payloadByteArray, 2 * (i + 1));
-                            details += GetParamDisplay(pm1, pm2, data2, "; ");
+                            uint value = BitConverter.ToUInt32(payloadByteArray, 2 * (i + 1));
+                            details += GetParamDisplay(zone, index, value, "; ");
                             i += 2;
 
                             /* HW version */
-                            if (pm1 == 0x00 && pm2 == 0x1C)
+                            if (zone == (char)ParamZones.System && index == (char)SystemZone.HwVersion)
                             {
                                 // The hardware version is kept on the parser as well as shown.
-                                HwVersion = (int)data2;
+                                HwVersion = (int)value;
                             }
                         }
                     }
@@ -405,7 +404,7 @@ namespace Event_File_Reader_9_2
                 case LogRecordFormats.StartupRecord:
                     string range;
                     // Payload bytes 0-3 are the frequency in Hz and bytes 4-7 the data-rate code.
-                    switch ((AvailableDataRates)((int)BitConverter.ToUInt32(payloadByteArray, 4)))
+                    switch ((AvailableDataRates)BitConverter.ToUInt32(payloadByteArray, 4))
                     {
                         case AvailableDataRates.VerySlowRate:
                             range = "Long Range";
@@ -424,7 +423,7 @@ namespace Event_File_Reader_9_2
                             break;
                     }
 
-                    return "Communication Frequency = " + Convert.ToString((BitConverter.ToUInt32(payloadByteArray, 0))) + "Hz" +
+                    return "Communication Frequency = " + Convert.ToString(BitConverter.ToUInt32(payloadByteArray, 0)) + "Hz" +
                                     "; Communication Range = " + range;
 
                 case LogRecordFormats.BeepRecord:
@@ -470,17 +469,16 @@ namespace Event_File_Reader_9_2
                 string payLoad = "";
                 int numLines = 0;
                 Byte[] payloadBuffer = new byte[1000];
-                double dataValue = (double)BitConverter.ToUInt32(headerBuffer, 0);
+                double dataValue = BitConverter.ToUInt32(headerBuffer, 0);
                 char eventType = (char)(headerBuffer[6]);
-                int parameters = (int)BitConverter.ToUInt16(headerBuffer, 4);
-                uint timeStampMs = ((uint)dataValue / 1000);
+                int parameters = BitConverter.ToUInt16(headerBuffer, 4);
 
                 parsedEvent.EventType = EventParser.DecodeEventType(eventType);
 
                 do
                 {
                     eventBuffer = br.ReadBytes(8);
-                    headerValue = (UInt64)BitConverter.ToUInt64(eventBuffer, 0);
+                    headerValue = BitConverter.ToUInt64(eventBuffer, 0);
 
                     char[] val = Encoding.ASCII.GetString(eventBuffer).ToCharArray();
                     // The stop line or zero line is not payload. It stays in eventBuffer to become
@@ -534,15 +532,15 @@ namespace Event_File_Reader_9_2
                         {
                             if (event_type == LogRecordFormats.PulseIRecord)
                             {
-                                uint time_msOfDay_base = (uint)dataValue;
+                                uint ticksOfDay = (uint)dataValue;
                                 // Wraps ticks into one day. For example, 1,382,400,016 becomes 16
                                 // ticks, which is 1 ms after midnight.
-                                while (time_msOfDay_base >= TicksPerDay)
+                                while (ticksOfDay >= TicksPerDay)
                                 {
-                                    time_msOfDay_base = time_msOfDay_base - TicksPerDay;
+                                    ticksOfDay = ticksOfDay - TicksPerDay;
                                 }
-                                parsedEvent.TimeMsFromMidnight = time_msOfDay_base;
-                                parsedEvent.TimeStamp = DateTimeConversion.ConvertTime(time_msOfDay_base, true, false);
+                                parsedEvent.TimeMsFromMidnight = ticksOfDay;
+                                parsedEvent.TimeStamp = DateTimeConversion.ConvertTime(ticksOfDay, true, false);
                             }
                             else
                             {
@@ -559,53 +557,36 @@ namespace Event_File_Reader_9_2
                     }
                     else
                     {
-                        if (dataValue == (double)UInt32.MaxValue)
-                        {
-                            parsedEvent.TimeSource = "Logger";
-                        }
-                        else
-                        {
-                            parsedEvent.TimeSource = "Logger";
-                        }
+                        parsedEvent.TimeSource = "Logger";
                     }
 
                     if (dataValue == (double)UInt32.MaxValue)
                     {
                         // Payload time is divided by 600000 to get ms, then wrapped to one day,
                         // and no clock text is shown for it.
-                        dataValue = (double)((double)BitConverter.ToInt64(payloadBuffer, 0) / 600000.0);
+                        dataValue = BitConverter.ToInt64(payloadBuffer, 0) / 600000.0;
 
                         while (dataValue >= MsPerDay)
                         {
                             dataValue = dataValue - MsPerDay;
                         }
                         parsedEvent.TimeStamp = "";
-                        parsedEvent.TimeMsFromMidnight = (double)dataValue;
+                        parsedEvent.TimeMsFromMidnight = dataValue;
                     }
                     else
                     {
-                        uint time_msOfDay_base = (uint)dataValue;
-                        while (time_msOfDay_base >= TicksPerDay)
+                        uint ticksOfDay = (uint)dataValue;
+                        while (ticksOfDay >= TicksPerDay)
                         {
-                            time_msOfDay_base = time_msOfDay_base - TicksPerDay;
+                            ticksOfDay = ticksOfDay - TicksPerDay;
                         }
-                        parsedEvent.TimeStamp = DateTimeConversion.ConvertTime(time_msOfDay_base, true, false);
+                        parsedEvent.TimeStamp = DateTimeConversion.ConvertTime(ticksOfDay, true, false);
                         // Ticks are 1/16 ms, so dividing by 16 gives ms from midnight.
-                        parsedEvent.TimeMsFromMidnight = (uint)time_msOfDay_base / 16;
-                    }
-
-                    if (event_type == LogRecordFormats.RecordingParamsRecord)
-                    {
-                        parsedEvent.Details = eventLog;
+                        parsedEvent.TimeMsFromMidnight = ticksOfDay / 16;
                     }
 
                     parsedEvent.EventNumber = EventNumber;
-                    if (event_type != LogRecordFormats.ContinuationRecord)
-                    {
-                        EventNumber++;
-                    }
-
-
+                    EventNumber++;
 
                     // Text and comment records also copy their fields onto parentRecord, so the
                     // caller's parent reflects the latest such record.
