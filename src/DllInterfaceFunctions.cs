@@ -89,12 +89,12 @@ namespace Event_File_Reader_9_2
                 return (int)ErrorStatus.InvalidFileCollection;
             }
 
-            int numberOfCharactersFromRight = 4;
+            int eventTypeLength = 4;
             string directoryName = Path.GetDirectoryName(writeToFile);
             string fileName = Path.GetFileName(writeToFile);
             // The event type is the first 4 characters of the output file name. A name shorter
             // than 4 characters throws ArgumentOutOfRangeException here.
-            string eventType = fileName.Substring(0, numberOfCharactersFromRight);
+            string eventType = fileName.Substring(0, eventTypeLength);
 
             // Without UI the merge goes through FileCompressor and prints progress to the console.
             // A negative progress value means the run was canceled, and any other value is a
@@ -127,9 +127,9 @@ namespace Event_File_Reader_9_2
                 }
                 catch (OperationCanceledException)
                 {
-                    // -1 is outside the ErrorStatus codes returned elsewhere in this method, so
-                    // callers can tell a cancellation apart from them.
-                    return -1;
+                    // ErrorStatus.Canceled (-1) is not returned elsewhere in this method, so
+                    // callers can tell a cancellation apart from the other codes.
+                    return (int)ErrorStatus.Canceled;
                 }
 
                 return (int)error.ErrorStatus;
@@ -138,18 +138,18 @@ namespace Event_File_Reader_9_2
             // With UI requested, EventsCompressor does the merge and receives the output name and
             // directory separately.
             var events = new EventsCompressor();
-            Task<int> task1;
+            Task<int> combineTask;
             try
             {
-                task1 = events.CombineFiles(fileNames, fileName, directoryName, eventType, Token);
-                await task1;
-                error.ErrorStatus = (ErrorStatus)task1.Result;
+                combineTask = events.CombineFiles(fileNames, fileName, directoryName, eventType, Token);
+                await combineTask;
+                error.ErrorStatus = (ErrorStatus)combineTask.Result;
                 IsCompleted = true;
                 events = null;
             }
             catch (OperationCanceledException)
             {
-                return -1;
+                return (int)ErrorStatus.Canceled;
             }
             return (int)error.ErrorStatus;
         }
@@ -160,8 +160,6 @@ namespace Event_File_Reader_9_2
         /// </summary>
         public static int ParseBytes(byte[] byteData, string filename)
         {
-            ErrorCodeClass error = new ErrorCodeClass();
-
             if (!Path.GetExtension(filename).Equals(".DF1"))
             {
                 return (int)ErrorStatus.InvalidFileCollection;
@@ -172,9 +170,9 @@ namespace Event_File_Reader_9_2
             // Get the FileCollection for this type of file:
             FileCollection fc = new NewFileCollection();
 
-            int errorCode = InitializeFileCollection(ref fc, new string[] { filename });
+            InitializeFileCollection(ref fc, new string[] { filename });
 
-            error = eventRecordSet.ParseFileBytes(byteData, filename);
+            ErrorCodeClass error = eventRecordSet.ParseFileBytes(byteData, filename);
 
             eventRecordSet.SortEventsByTime(fc);
 
@@ -227,13 +225,13 @@ namespace Event_File_Reader_9_2
             FileCollection fc = null;
 
             int errorCode = InitializeFileCollection(ref fc, filenames);
-            if (errorCode != 0)
+            if (errorCode != (int)ErrorStatus.Ok)
             {
                 return errorCode;
             }
 
             ErrorCodeClass error = new ErrorCodeClass();
-            List<string> filesToRead = new List<string>(1000);
+            List<string> filesToRead;
 
             // The old format reads the collection's event log files, and the new format reads the
             // list that NewFileCollection prepared.
@@ -315,25 +313,13 @@ namespace Event_File_Reader_9_2
 
             if (fc is NewFileCollection)
             {
-                var progress = new Progress<int>(value =>
-                {
-                    if (value < 0)
-                    {
-                        Console.WriteLine("Canceled");
-                    }
-                    else
-                    {
-                        Console.WriteLine("File " + (value + 1) + " loaded");
-                    }
-                });
-
                 try
                 {
                     error = eventRecordSet.ExtractEvents(((NewFileCollection)fc).FilesToRead, error, Token);
                 }
                 catch (OperationCanceledException)
                 {
-                    return -1;
+                    return (int)ErrorStatus.Canceled;
                 }
 
                 eventRecordSet.SortEventsByTime(fc);
@@ -409,14 +395,14 @@ namespace Event_File_Reader_9_2
                 return errorCode;
             }
 
-            var decimalCharacter = eventRecordSet.DecimalDelimiter;
+            var decimalDelimiter = eventRecordSet.DecimalDelimiter;
 
             record[1] = eventRecord.EventType;
             record[2] = eventRecord.TimeStamp;
 
             // With Period chosen, a decimal comma produced by the current culture's ToString
             // becomes a period. Otherwise the culture's own format is kept.
-            if (decimalCharacter == DecimalDelimiter.Period)
+            if (decimalDelimiter == DecimalDelimiter.Period)
             {
                 record[0] = eventRecord.EventNumber.ToString().Replace(',', '.');
                 record[3] = eventRecord.TimeMsFromMidnight.ToString().Replace(',', '.');
@@ -502,13 +488,13 @@ namespace Event_File_Reader_9_2
                     {
                         continue;
                     }
-                    string tentry = entry;
-                    if (tentry[0].Equals(' '))
+                    string trimmedEntry = entry;
+                    if (trimmedEntry[0].Equals(' '))
                     {
-                        tentry = tentry.TrimStart();
+                        trimmedEntry = trimmedEntry.TrimStart();
                     }
-                    string partOne = tentry.Split('=')[0].TrimEnd();
-                    string partTwo = tentry.Split('=')[1].TrimStart();
+                    string partOne = trimmedEntry.Split('=')[0].TrimEnd();
+                    string partTwo = trimmedEntry.Split('=')[1].TrimStart();
 
                     if (partOne.Equals("Sampling Period", StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -559,7 +545,6 @@ namespace Event_File_Reader_9_2
 
                 // split the header
                 var entries = headerFull.Split(';');
-                int k = 0;
                 foreach (var entry in entries)
                 {
                     if (entry.Trim().Length < 1)
@@ -568,9 +553,9 @@ namespace Event_File_Reader_9_2
                     }
                     // Every non-empty entry must contain '='; otherwise indexing [1] throws
                     // IndexOutOfRangeException.
-                    string tentry = entry.Trim();
-                    string partOne = tentry.Split('=')[0].TrimEnd();
-                    string partTwo = tentry.Split('=')[1].TrimStart();
+                    string trimmedEntry = entry.Trim();
+                    string partOne = trimmedEntry.Split('=')[0].TrimEnd();
+                    string partTwo = trimmedEntry.Split('=')[1].TrimStart();
 
                     // we are not interested in these parameters for now, but if needed, we can change this check
                     if (partOne.Equals("Logger type"))
