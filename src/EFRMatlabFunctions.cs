@@ -75,7 +75,7 @@ namespace Event_File_Reader_9_2
                 sum += i;
 
                 // update progress bar every million
-                if (i % (int)(1 * 1000 * 1000) == 0)
+                if (i % (1000 * 1000) == 0)
                 {
                     tempSum?.Invoke(this, new FileLoadedEventArgs(i));
                 }
@@ -123,11 +123,6 @@ namespace Event_File_Reader_9_2
             Source = new CancellationTokenSource();
             Token = Source.Token;
 
-            ErrorCodeClass error = new ErrorCodeClass(); // Error class object has an error field, which is set to Ok by default
-
-            FileCollection fileCollection;
-            
-
             // Only the first file's extension sets the type. An empty array throws
             // IndexOutOfRangeException.
             FileType fType = FileCollection.GetFileTypeByExtension(Path.GetExtension(fileNames[0]));
@@ -135,17 +130,17 @@ namespace Event_File_Reader_9_2
             if (fType != FileType.NewFileFormat)
             {
                 isTaskRunning = false;
-                return 3;
+                return (int)ErrorStatus.InvalidFileCollection;
             }
 
             
 
             // Progress captures the caller's synchronization context, so handlers run on the UI
             // thread when one exists. Index 0 is reported as file 1.
-            Progress<int> p = new Progress<int>((@var) =>
+            Progress<int> p = new Progress<int>((index) =>
             {
 
-                FileIndex = @var + 1;
+                FileIndex = index + 1;
                 WriteFileLoaded?.Invoke(this, new FileLoadedEventArgs(FileIndex));
             });
 
@@ -201,7 +196,7 @@ namespace Event_File_Reader_9_2
             else
             {
                 isTaskRunning = false;
-                return 3;
+                return (int)ErrorStatus.InvalidFileCollection;
             }
 
             error.ErrorStatus = (ErrorStatus)fileCollection.SetUpFileCollection(fileNames, ProgramRunType.Dll);
@@ -228,10 +223,10 @@ namespace Event_File_Reader_9_2
                 // file runs synchronously, so the call blocks until it is sorted.
                 if (fileNames.Length > 1)
                 {
-                    Progress<int> progress = new Progress<int>((@var) =>
+                    Progress<int> progress = new Progress<int>((index) =>
                     {
 
-                        FileIndex = @var + 1;
+                        FileIndex = index + 1;
                         WriteFileLoaded?.Invoke(this, new FileLoadedEventArgs(FileIndex));
                     });
 
@@ -289,7 +284,6 @@ namespace Event_File_Reader_9_2
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // Update progress bar.
-            TimeSpan span = DateTime.Now - StartTime;
             WriteFileIndex();
         }
 
@@ -363,7 +357,7 @@ namespace Event_File_Reader_9_2
             if (eventRecordSet.FileFormat == FileType.OldFileEventLogFile)
             {
                 int j = 0;
-                string[] o;
+                string[] headerEntries;
                 for (int i = 0; i <= numberOfRecords; i++)
                 {
                     EventRecord eRecord = eventRecordSet.EventRecords[i];
@@ -379,10 +373,10 @@ namespace Event_File_Reader_9_2
                 }
                 // Old format reads the sampling period and ADC resolution from the header of
                 // record 0, which is a list of "name = value" pairs split by semicolons.
-                o = eventRecordSet.EventRecords[0].Header.Split(new char[] { ';' });
-                for (int n = 0; n < o.Length; n++)
+                headerEntries = eventRecordSet.EventRecords[0].Header.Split(new char[] { ';' });
+                for (int n = 0; n < headerEntries.Length; n++)
                 {
-                    string compareString = o[n];
+                    string compareString = headerEntries[n];
                     // Skips empty pieces and single characters. A piece with no '=' throws
                     // IndexOutOfRangeException at the [1] index.
                     if (compareString.Length <= 1)
@@ -393,13 +387,13 @@ namespace Event_File_Reader_9_2
                     {
                         compareString = compareString.TrimStart();
                     }
-                    string strArray = compareString.Split('=')[0].TrimEnd();
+                    string paramName = compareString.Split('=')[0].TrimEnd();
                     string valString = compareString.Split('=')[1].TrimStart();
-                    if (strArray.Equals("Sampling Period", StringComparison.InvariantCultureIgnoreCase))
+                    if (paramName.Equals("Sampling Period", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[j] = 3;
                     }
-                    else if (strArray.Equals("ADC Resolution", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("ADC Resolution", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[j] = 4;
                     }
@@ -449,12 +443,12 @@ namespace Event_File_Reader_9_2
                     eRecord = eventRecordSet.EventRecords[k];
                 }
 
-                string[] t = condensedString.Split(new char[] { ';' });
+                string[] entries = condensedString.Split(new char[] { ';' });
                 int l = 0;
 
-                for (int n = 0; n < t.Length; n++)
+                for (int n = 0; n < entries.Length; n++)
                 {
-                    string compareString = t[n];
+                    string compareString = entries[n];
                     if (compareString.Trim().Length < 1)
                     {
                         continue;
@@ -463,67 +457,67 @@ namespace Event_File_Reader_9_2
                     {
                         compareString = compareString.TrimStart();
                     }
-                    string strArray = compareString.Split('=')[0].TrimEnd();
+                    string paramName = compareString.Split('=')[0].TrimEnd();
                     string valString = compareString.Split('=')[1].TrimStart();
                     // These two exact case-sensitive names are skipped because their values are
                     // not numbers.
-                    if (strArray.Equals("Date") || strArray.Equals("Logger type"))
+                    if (paramName.Equals("Date") || paramName.Equals("Logger type"))
                     {
                         continue;
                     }
-                    else if (strArray.Equals("File index", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("File index", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 1;
                     }
-                    else if (strArray.Equals("Number of channels", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Number of channels", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 2;
                     }
-                    else if (strArray.Equals("Sampling Period", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Sampling Period", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 3;
                     }
-                    else if (strArray.Equals("ADC Resolution", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("ADC Resolution", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 4;
                     }
-                    else if (strArray.Equals("High pass filter", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("High pass filter", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 5;
                     }
-                    else if (strArray.Equals("Low pass filter", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Low pass filter", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 6;
                     }
-                    else if (strArray.Equals("Neural data signed", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Neural data signed", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 7;
                     }
-                    else if (strArray.Equals("Number of neural bits", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Number of neural bits", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 8;
                     }
-                    else if (strArray.Equals("Audio Sampling rate", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Audio Sampling rate", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 9;
                     }
-                    else if (strArray.Equals("Audio gain", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Audio gain", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 10;
                     }
-                    else if (strArray.Equals("Audio data signed", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Audio data signed", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 11;
                     }
-                    else if (strArray.Equals("Number of audio bits", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Number of audio bits", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 12;
                     }
-                    else if (strArray.Equals("Accelerometer Range", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Accelerometer Range", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 13;
                     }
-                    else if (strArray.Equals("Gyroscope Range", StringComparison.InvariantCultureIgnoreCase))
+                    else if (paramName.Equals("Gyroscope Range", StringComparison.InvariantCultureIgnoreCase))
                     {
                         output[l] = 14;
                     }
@@ -575,7 +569,6 @@ namespace Event_File_Reader_9_2
             {
                 throw new Exception("You have entered an invalid delimiter. The delimiter has not been changed");
             }
-            return;
         }
 
 
