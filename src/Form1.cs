@@ -359,12 +359,12 @@ namespace Event_File_Reader_9_2
             {
                 CheckBox checkBox = CreateCheckBox("chk_" + recordType, GetDescription(recordType), checkBoxWidth);
                 checkBox.Tag = recordType;
-                checkBox.CheckedChanged += new System.EventHandler(this.chk_RecordType_CheckedChanged);
+                checkBox.CheckedChanged += chk_RecordType_CheckedChanged;
                 chk_RecordTypes.Add(recordType, checkBox);
                 flp_RecordTypes.Controls.Add(checkBox);
             }
             chk_Information = CreateCheckBox("chk_Information", EventDisplaySettings.InfoString, checkBoxWidth);
-            chk_Information.CheckedChanged += new System.EventHandler(this.chk_Information_CheckedChanged);
+            chk_Information.CheckedChanged += chk_Information_CheckedChanged;
             flp_RecordTypes.Controls.Add(chk_Information);
             flp_RecordTypes.ResumeLayout(false);
             // Room for two columns of checkboxes and a scroll bar.
@@ -390,7 +390,7 @@ namespace Event_File_Reader_9_2
                 {
                     cBox_Pin.Items.Add(status);
                 }
-                cBox_Pin.SelectedIndexChanged += new System.EventHandler(this.cBox_PinStatus_SelectedIndexChanged);
+                cBox_Pin.SelectedIndexChanged += cBox_PinStatus_SelectedIndexChanged;
 
                 var txt_Pin = new TextBox();
                 txt_Pin.Location = new Point(140, top);
@@ -398,7 +398,7 @@ namespace Event_File_Reader_9_2
                 txt_Pin.Size = new Size(Math.Max(120, pnl_Pins.ClientSize.Width - 146), 20);
                 txt_Pin.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
                 txt_Pin.Tag = pin;
-                txt_Pin.TextChanged += new System.EventHandler(this.txt_PinName_TextChanged);
+                txt_Pin.TextChanged += txt_PinName_TextChanged;
 
                 cBox_PinStatus[pin] = cBox_Pin;
                 txt_PinName[pin] = txt_Pin;

@@ -6,7 +6,7 @@ namespace Event_File_Reader_9_2
     /// <summary>
     /// Maximum equals the file count, so Value runs from 0 to numberOfFiles.
     /// </summary>
-    public class ProgressForm : System.Windows.Forms.Form
+    public class ProgressForm : Form
     {
         public Button btn_Cancel;
         public ProgressBar progressBar1;
