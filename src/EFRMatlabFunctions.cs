@@ -22,7 +22,6 @@ namespace Event_File_Reader_9_2
     {
         System.Timers.Timer Timer;
         public delegate void InvokeDelegate();
-        DateTime StartTime;
         int FileIndex;
         /// <summary>
         /// Set only by Initialize and GetNumberOfRecords, so Initialize must run before LoadFiles
